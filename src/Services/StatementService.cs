@@ -17,6 +17,7 @@ using SydeVex.Dtos;
 using SydeVex.Models;
 using SydeVex.Repository;
 using PdfSharp.Drawing;
+using XFontStyle = PdfSharp.Drawing.XFontStyleEx;
 using PdfSharp.Drawing.Layout;
 using PdfSharp.Pdf;
 using Xamarin.Forms;

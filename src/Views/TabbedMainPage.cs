@@ -10,6 +10,7 @@ using SydeVex.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using TabbedPage = Xamarin.Forms.TabbedPage;
+using Android = Xamarin.Forms.PlatformConfiguration.Android;
 
 namespace SydeVex.Views
 {
