@@ -598,7 +598,7 @@ namespace SydeVex
 			}
 
 			await Application.Current.MainPage.Navigation.PushPopupAsync(new LoaderPopup());
-			List<ContactDetails> result = await httpClientBase.GetContactDetails("https://restapi.example/api/clients/" + loginDetails.account_id + "/contacts");
+			List<ContactDetails> result = await httpClientBase.GetContactDetails(ApiUrl.BaseUrl + "api/clients/" + loginDetails.account_id + "/contacts");
 
 			if (result[0].errors.Count == 0)
 			{
@@ -627,7 +627,7 @@ namespace SydeVex
 
 			await Application.Current.MainPage.Navigation.PushPopupAsync(new LoaderPopup());
 
-			List<SecurityQuestionsDetails> result = await httpClientBase.GetSecurityQuestions("https://restapi.example/useraccess/securityquestions");
+			List<SecurityQuestionsDetails> result = await httpClientBase.GetSecurityQuestions(ApiUrl.BaseUrl + "useraccess/securityquestions");
 
 			// Each question text is added to the map once. Listcheck decides whether the text is
 			// also appended to the picker list, which is filled only while Listcheck is false.
@@ -666,7 +666,7 @@ namespace SydeVex
 			await Application.Current.MainPage.Navigation.PushPopupAsync(new LoaderPopup());
 
 			// Expects at least three answers, read by position 0, 1 and 2.
-			List<SecurityAnswerDetails> result = await httpClientBase.GetSecurityAnswers("https://restapi.example/useraccess/securityquestions_answers");
+			List<SecurityAnswerDetails> result = await httpClientBase.GetSecurityAnswers(ApiUrl.BaseUrl + "useraccess/securityquestions_answers");
 
 			// The chained assignment sets each baseline before the field, so a TextChanged handler
 			// raised by the field sees no change for that field.
@@ -698,7 +698,7 @@ namespace SydeVex
 				return;
 			}
 
-			List<ClientDetails> result = await httpClientBase.GetClientDetails("https://restapi.example/api/clients/" + loginDetails.account_id);
+			List<ClientDetails> result = await httpClientBase.GetClientDetails(ApiUrl.BaseUrl + "api/clients/" + loginDetails.account_id);
 
 			// Only the first client record is used; an empty list shows the retrieval error.
 			var clientDetails = result.FirstOrDefault();

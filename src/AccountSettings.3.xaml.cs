@@ -78,7 +78,7 @@ namespace SydeVex
 
             // Only the first element of the returned list is read, both for its errors and for its
             // data.
-            var result = await httpClientBase.GetBankDetails($"https://restapi.clientportal.example/api/clients/{loginDetails.account_id}/bankaccounts");
+            var result = await httpClientBase.GetBankDetails(ApiUrl.BaseUrl + $"api/clients/{loginDetails.account_id}/bankaccounts");
 
             // An empty errors list means success; otherwise only the first error's message is
             // shown.
@@ -129,7 +129,7 @@ namespace SydeVex
                 }
                 await Application.Current.MainPage.Navigation.PushPopupAsync(new LoaderPopup());
 
-                var result = await httpClientBase.ChangePassword($"https://restapi.clientportal.example/useraccess/passwordchange", postData);
+                var result = await httpClientBase.ChangePassword(ApiUrl.BaseUrl + $"useraccess/passwordchange", postData);
                 // Each response/body pair is handled on its own; here any status other than OK
                 // goes to UnAuthorize, while the address methods treat only 401 that way.
                 foreach (KeyValuePair<HttpResponseMessage, ChangePasswordResponse> item in result)
@@ -202,7 +202,7 @@ namespace SydeVex
 
                 // The company identifier goes in the query string, and the address data goes in
                 // the request body.
-                var result = await httpClientBase.UpdateAddress($"https://restapi.clientportal.example/api/changerequests/address?companyIdentifier={companyIdentifier}", data);
+                var result = await httpClientBase.UpdateAddress(ApiUrl.BaseUrl + $"api/changerequests/address?companyIdentifier={companyIdentifier}", data);
 
                 foreach (KeyValuePair<HttpResponseMessage, AddressDetails> item in result)
                 {
@@ -263,7 +263,7 @@ namespace SydeVex
                 }
                 await Application.Current.MainPage.Navigation.PushPopupAsync(new LoaderPopup());
 
-                var result = await httpClientBase.UpdateClientDetails($"https://restapi.clientportal.example/api/changerequests/client?companyIdentifier={companyIdentifier}",
+                var result = await httpClientBase.UpdateClientDetails(ApiUrl.BaseUrl + $"api/changerequests/client?companyIdentifier={companyIdentifier}",
                     postData);
 
                 foreach (KeyValuePair<HttpResponseMessage, ClientDetails> item in result)

@@ -117,7 +117,7 @@ namespace SydeVex
                     return;
                 }
                 await Application.Current.MainPage.Navigation.PushPopupAsync(new LoaderPopup(), true);
-                LoginResponse result = await httpClientBase.Login("https://restapi.example/token", postData);
+                LoginResponse result = await httpClientBase.Login(ApiUrl.BaseUrl + "token", postData);
                 // An empty or missing access_token counts as rejected credentials and shows the
                 // shared login error message.
                 if (!string.IsNullOrEmpty(result.access_token))

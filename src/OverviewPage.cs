@@ -129,7 +129,7 @@ namespace SydeVex
                 }
                 else
                 {
-                    List<ClientDetails> clientDetailsResult = await httpClientBase.GetClientDetails("https://restapi.example/api/clients/" + loginDetails.account_id);
+                    List<ClientDetails> clientDetailsResult = await httpClientBase.GetClientDetails(ApiUrl.BaseUrl + "api/clients/" + loginDetails.account_id);
                     if(clientDetailsResult != null)
                     { 
                         var DetailsResult = clientDetailsResult.FirstOrDefault();
@@ -184,7 +184,7 @@ namespace SydeVex
             }
             else
             {
-                string url = "https://restapi.example/api/clients/" + loginDetails.account_id;
+                string url = ApiUrl.BaseUrl + "api/clients/" + loginDetails.account_id;
                 CompanyDetails result = await httpClientBase.GetCompanyDetails(url);
                 if (result != null)
                 {
@@ -206,7 +206,7 @@ namespace SydeVex
             }
             else
             {
-                CompanyAuthDetails result = await httpClientBase.GetAuthCompanyDetails("https://restapi.example/api/Companies/" + companyId);
+                CompanyAuthDetails result = await httpClientBase.GetAuthCompanyDetails(ApiUrl.BaseUrl + "api/Companies/" + companyId);
                 if (result != null)
                 {
                     foreach (var item in result.companyPolicyData)

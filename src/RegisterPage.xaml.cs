@@ -262,13 +262,13 @@ namespace SydeVex
                     await Application.Current.MainPage.Navigation.PushPopupAsync(new LoaderPopup(), true);
 
                     // An empty Errors list means the registration succeeded.
-                    var result = await httpClientBase.Register("https://restapi.portal.example/Register", postData);
+                    var result = await httpClientBase.Register(ApiUrl.BaseUrl + "Register", postData);
 
                     if (result.Errors.Count == 0)
                     {
                         // The log call is awaited while the loader is still shown. The popup is
                         // closed before each alert so the alert is not hidden behind it.
-                        await httpClientBase.Log("https://restapi.portal.example/useraccess/userlogininfo", txtUserName.Text, "Signup");
+                        await httpClientBase.Log(ApiUrl.BaseUrl + "useraccess/userlogininfo", txtUserName.Text, "Signup");
                         // First close loader popup
                         LoaderPopup.CloseAllPopup();
 

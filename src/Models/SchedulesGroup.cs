@@ -171,7 +171,7 @@ namespace SydeVex.Models
             {
                 _internetVisible = true;
             }
-            var url = "https://restapi.example/api/clients/" + loginDetails.account_id;
+            var url = ApiUrl.BaseUrl + "api/clients/" + loginDetails.account_id;
 
             CompanyDetails result = await httpClientBase.GetCompanyDetails(url);
 
@@ -193,7 +193,7 @@ namespace SydeVex.Models
                 _internetVisible = true;
             }
 
-            var url = "https://restapi.example/api/Companies/" + companyId;
+            var url = ApiUrl.BaseUrl + "api/Companies/" + companyId;
             CompanyAuthDetails result = await httpClientBase.GetAuthCompanyDetails(url);
 
             if (result != null)
@@ -665,7 +665,7 @@ namespace SydeVex.Models
                 {
                     await Application.Current.MainPage.Navigation.PushPopupAsync(new LoaderPopup());
 
-                    var url = "https://restapi.example/api/ClientTransactions/" + completedTransactions.id;
+                    var url = ApiUrl.BaseUrl + "api/ClientTransactions/" + completedTransactions.id;
 
                     var result = await httpClientBase.SaveAuthorization(url, completedTransactions);
 

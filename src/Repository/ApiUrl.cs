@@ -7,9 +7,10 @@ namespace SydeVex.Repository
     public class ApiUrl
     {
         /// <summary>
-        /// Ends in a slash, so the relative paths below are appended straight after it.
+        /// Ends in a slash, so the relative paths below are appended straight after it. The
+        /// SYDEVEX_API_URL environment variable, when set, replaces the default host.
         /// </summary>
-        public const string BaseUrl = "https://restapi.contoso.example/";
+        public static readonly string BaseUrl = System.Environment.GetEnvironmentVariable("SYDEVEX_API_URL") ?? "https://restapi.contoso.example/";
 
         public const string LoginUrl = "token";
 

@@ -51,7 +51,7 @@ namespace SydeVex.Views
             // current value.
             if (!CommonLib.checkconnection())
                 return;
-            var result = await _base.GetClientDetails("https://restapi.clientservices.example/api/clients/" + getLoginDetails.account_id);
+            var result = await _base.GetClientDetails(ApiUrl.BaseUrl + "api/clients/" + getLoginDetails.account_id);
             ClientDetails clientDetails = result.FirstOrDefault();
             if (clientDetails != null)
             {
@@ -170,7 +170,7 @@ namespace SydeVex.Views
                 // The loader is closed again in the success, error, non-OK and exception branches.
                 await Application.Current.MainPage.Navigation.PushPopupAsync(new LoaderPopup());
 
-                var result = await _base.ChangePassword("https://restapi.clientservices.example/useraccess/passwordchange", formString);
+                var result = await _base.ChangePassword(ApiUrl.BaseUrl + "useraccess/passwordchange", formString);
                 // Each pair holds the HTTP response as Key and the parsed body as Value. An OK
                 // response with a null body shows nothing.
                 foreach (var item in result)

@@ -544,7 +544,7 @@ namespace SydeVex.Views
                 return;
             }
 
-            var resultData = await httpClientBase.GetSecurityAnswers("https://restapi.portal.example/useraccess/securityquestions_answers");
+            var resultData = await httpClientBase.GetSecurityAnswers(ApiUrl.BaseUrl + "useraccess/securityquestions_answers");
             var result = resultData;
             if (result.Count > 0)
             {
@@ -626,7 +626,7 @@ namespace SydeVex.Views
                 }
                 else
                 {
-                    await httpClientBase.Log("https://restapi.portal.example/useraccess/userlogininfo", App.Database.GetLoginUser().user_name, "Login");
+                    await httpClientBase.Log(ApiUrl.BaseUrl + "useraccess/userlogininfo", App.Database.GetLoginUser().user_name, "Login");
                     LoadTabbedMainPage();
                 }
 

@@ -92,7 +92,7 @@ namespace SydeVex.Views
                 // Pushed only after the connectivity check, so the offline path has no popup to
                 // close.
                 await Application.Current.MainPage.Navigation.PushPopupAsync(new LoaderPopup());
-                var result = await httpClientBase.ForgotPassword("https://restapi.sample-host.example/useraccess/lostpassword", postData);
+                var result = await httpClientBase.ForgotPassword(ApiUrl.BaseUrl + "useraccess/lostpassword", postData);
                 // Only a success status or a 500 status produces a message, and only a success
                 // without warnings also navigates to LoginPage.
                 if (result.Keys != null) {
