@@ -79,7 +79,7 @@ namespace SydeVex.Services
         /// </summary>
         private async void GetClientDataAsync()
         {
-            var result = await httpClientBase.GetClientDetails($ApiUrl.BaseUrl + "api/clients/{loginDetails.account_id}");
+            var result = await httpClientBase.GetClientDetails(ApiUrl.BaseUrl + $"api/clients/{loginDetails.account_id}");
             clientData = result.FirstOrDefault();
         }
 
