@@ -63,6 +63,8 @@ namespace SydeVex.Host
         bool UpdateAppearing()
         {
             var shown = Shown().ToList();
+            foreach (var page in shown.Concat(PopupNavigation.Instance.PopupStack))
+                page.IsPlatformEnabled = true;
             var gone = appeared.Where(page => !shown.Contains(page)).ToList();
             var added = shown.Where(page => !appeared.Contains(page)).ToList();
             foreach (var page in gone)
@@ -122,6 +124,8 @@ namespace SydeVex.Host
                         text.AppendLine($"  entry{id}: {(entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? "***" : entry.Text)}{(entry.IsEnabled ? "" : " (read-only)")}"); break;
                     case Button button:
                         text.AppendLine($"  button{id}: [{button.Text}]"); break;
+                    case Image image when image.Source is FileImageSource file && TakesTaps(image):
+                        text.AppendLine($"  image{id}: {file.File}"); break;
                     case Picker picker:
                         text.AppendLine($"  picker{id}: {picker.SelectedItem}"); break;
                     case SfPicker sfPicker when sfPicker.IsOpen:
@@ -129,7 +133,7 @@ namespace SydeVex.Host
                 }
             }
             foreach (var alert in HeadlessPlatform.Alerts)
-                text.AppendLine($"  alert: {alert.Title} {alert.Message} [{alert.Accept}]{(alert.Cancel == null ? "" : $" [{alert.Cancel}]")}");
+                text.AppendLine($"  alert: {alert.Title}{alert.Message} [{string.Join("] [", new[] { alert.Accept, alert.Cancel }.Where(button => button != null))}]");
             foreach (var sheet in HeadlessPlatform.ActionSheets)
                 text.AppendLine($"  choices: {sheet.Title} [{string.Join("] [", sheet.Buttons)}] [{sheet.Cancel}]");
             return text.ToString();
@@ -147,8 +151,16 @@ namespace SydeVex.Host
             var parts = target.Split('#');
             var index = parts.Length > 1 ? int.Parse(parts[1]) - 1 : 0;
             return views.Select(view => view.Element)
-                .Where(element => (element as Label)?.Text == parts[0] || (element as Button)?.Text == parts[0] || (element as Entry)?.Placeholder == parts[0])
+                .Where(element => (element as Label)?.Text == parts[0] || ((element as Image)?.Source as FileImageSource)?.File == parts[0] || (element as Button)?.Text == parts[0] || (element as Entry)?.Placeholder == parts[0])
                 .Skip(index).FirstOrDefault() ?? throw new ArgumentException("nothing shown as " + target);
+        }
+
+        static bool TakesTaps(Element element)
+        {
+            for (; element != null; element = element.Parent)
+                if ((element as View)?.GestureRecognizers.Count > 0)
+                    return true;
+            return false;
         }
 
         /// <summary>Types the text into an entry one key at a time, after clearing it.</summary>
@@ -175,7 +187,8 @@ namespace SydeVex.Host
                 var tap = (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
                 if (tap != null)
                 {
-                    tap.SendTapped((View)element);
+                    if (((View)element).IsEnabled && !((View)element).InputTransparent)
+                        tap.SendTapped((View)element);
                     return;
                 }
             }
