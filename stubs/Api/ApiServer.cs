@@ -107,6 +107,7 @@ namespace SydeVex.Api
                 context.Request.Path = new PathString(context.Request.Path.Value.Replace("//", "/"));
                 return next(context);
             });
+            app.UseRouting();
 
             User Caller(HttpContext context)
             {

@@ -28,7 +28,6 @@ namespace SydeVex.Headless
 
         public static void Init()
         {
-            SynchronizationContext.SetSynchronizationContext(MainThread);
             if (ready)
                 return;
             ready = true;
@@ -65,6 +64,7 @@ namespace SydeVex.Headless
         /// </summary>
         public void RunUntilIdle(TimeSpan timeout)
         {
+            SynchronizationContext.SetSynchronizationContext(this);
             var end = DateTime.UtcNow + timeout;
             while (DateTime.UtcNow < end)
             {
