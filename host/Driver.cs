@@ -80,8 +80,8 @@ namespace SydeVex.Host
             return gone.Count + added.Count > 0;
         }
 
-        /// <summary>Visible views of the current page, with their x:Name where they have one.</summary>
-        public List<(Element Element, string Name)> Views()
+        /// <summary>The current page's views that have an x:Name, shown or not.</summary>
+        Dictionary<Element, string> Names()
         {
             var page = CurrentPage;
             var names = new Dictionary<Element, string>();
@@ -89,8 +89,14 @@ namespace SydeVex.Host
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
                     if (field.GetValue(page) is Element element && !names.ContainsKey(element))
                         names[element] = field.Name;
+            return names;
+        }
+
+        /// <summary>Visible views of the current page, with their x:Name where they have one.</summary>
+        public List<(Element Element, string Name)> Views()
+        {
             var views = new List<(Element, string)>();
-            Walk(page, names, views);
+            Walk(CurrentPage, Names(), views);
             return views;
         }
 
@@ -140,14 +146,15 @@ namespace SydeVex.Host
         }
 
         /// <summary>
-        /// A view by its x:Name, else the n-th visible one ("Save#2") whose text is the one given.
+        /// A view by its x:Name (a hidden picker opens when its frame is tapped), else the n-th
+        /// visible one ("Save#2") whose text is the one given.
         /// </summary>
         public Element Find(string target)
         {
-            var views = Views();
-            var named = views.FirstOrDefault(view => view.Name == target).Element;
+            var named = Names().FirstOrDefault(pair => pair.Value == target).Key;
             if (named != null)
                 return named;
+            var views = Views();
             var parts = target.Split('#');
             var index = parts.Length > 1 ? int.Parse(parts[1]) - 1 : 0;
             return views.Select(view => view.Element)
