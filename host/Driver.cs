@@ -118,7 +118,7 @@ namespace SydeVex.Host
         public string Show()
         {
             var text = new StringBuilder();
-            text.AppendLine("== " + CurrentPage.GetType().Name);
+            text.AppendLine("== " + CurrentPage.GetType().Name + (string.IsNullOrEmpty(CurrentPage.Title) ? "" : ": " + CurrentPage.Title));
             foreach (var (element, name) in Views())
             {
                 var id = name == null ? "" : " " + name;

@@ -51,7 +51,8 @@ namespace SydeVex.Api
         public string EmailAddress { get; set; }
         public string Active { get; set; }
         public double Balance { get; set; }
-        public Dictionary<string, string> Address { get; set; }
+        public List<Dictionary<string, string>> Addresses { get; set; }
+        public List<Dictionary<string, string>> Contacts { get; set; }
         public Dictionary<string, string> Bank { get; set; }
     }
 
@@ -97,7 +98,7 @@ namespace SydeVex.Api
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
             var app = builder.Build();
             var seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(dataFile), new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
-            var tokens = new ConcurrentDictionary<string, User>();
+            var tokens = new ConcurrentDictionary<string, (User User, DateTime Expires)>();
             var refreshTokens = new ConcurrentDictionary<string, User>();
             var gate = new object();
 
@@ -112,7 +113,7 @@ namespace SydeVex.Api
             User Caller(HttpContext context)
             {
                 var header = context.Request.Headers.Authorization.ToString();
-                return header.StartsWith("Bearer ") && tokens.TryGetValue(header.Substring(7), out var user) ? user : null;
+                return header.StartsWith("Bearer ") && tokens.TryGetValue(header.Substring(7), out var token) && token.Expires > DateTime.UtcNow ? token.User : null;
             }
 
             Client ClientOf(User user) => seed.Clients.First(client => client.Id == user.AccountId);
@@ -123,7 +124,7 @@ namespace SydeVex.Api
             {
                 var access = Guid.NewGuid().ToString("N");
                 var refresh = Guid.NewGuid().ToString("N");
-                tokens[access] = user;
+                tokens[access] = (user, DateTime.UtcNow.AddSeconds(TokenSeconds));
                 refreshTokens[refresh] = user;
                 return new { access_token = access, token_type = "bearer", expires_in = TokenSeconds, refresh_token = refresh, UserName = user.UserName, AccountId = user.AccountId, IsTempPassword = user.TempPassword ? "Y" : "N" };
             }
@@ -281,16 +282,14 @@ namespace SydeVex.Api
             {
                 if (id != Caller(context).AccountId)
                     return Results.Forbid();
-                var client = ClientOf(Caller(context));
-                return Results.Json(new[] { new { id = client.Id, client.FirstName, client.LastName, client.MiddleInitial, errors = Errors(), hasErrors = false, hasWarnings = false } });
+                return Results.Json(ClientOf(Caller(context)).Contacts.Select(contact => new { id, firstName = contact["firstName"], middleInitial = contact["middleInitial"], lastName = contact["lastName"], errors = Errors(), hasErrors = false, hasWarnings = false }));
             });
 
             app.MapGet("/api/clients/{id}/addresses", (HttpContext context, string id) =>
             {
                 if (id != Caller(context).AccountId)
                     return Results.Forbid();
-                var address = ClientOf(Caller(context)).Address;
-                return Results.Json(new[] { new { Type = 0, TypeDescription = "Home", Line1 = address["line1"], Line2 = address["line2"], City = address["city"], State = address["state"], Zipcode = address["zipcode"], Country = address["country"], Id = id, Errors = Errors() } });
+                return Results.Json(ClientOf(Caller(context)).Addresses.Select((address, index) => new { Type = index, TypeDescription = address["type"], Line1 = address["line1"], Line2 = address["line2"], City = address["city"], State = address["state"], Zipcode = address["zipcode"], Country = address["country"], Id = id, Errors = Errors() }));
             });
 
             app.MapGet("/api/clients/{id}/bankaccounts", (HttpContext context, string id) =>
@@ -360,10 +359,10 @@ namespace SydeVex.Api
                     return Results.Json(new { id = posted.GetValueOrDefault("id"), errors = Errors(message), hasErrors = true });
                 lock (gate)
                 {
-                    var address = ClientOf(user).Address;
+                    var address = ClientOf(user).Addresses[0];
                     foreach (var field in new[] { "line1", "line2", "city", "state", "zipcode" })
                         address[field] = posted.GetValueOrDefault(field) ?? "";
-                    return Results.Json(new { id = user.AccountId, type = 0, typeDescription = "Home", line1 = address["line1"], line2 = address["line2"], city = address["city"], state = address["state"], zipcode = address["zipcode"], country = address["country"], errors = Errors(), hasErrors = false });
+                    return Results.Json(new { id = user.AccountId, type = 0, typeDescription = address["type"], line1 = address["line1"], line2 = address["line2"], city = address["city"], state = address["state"], zipcode = address["zipcode"], country = address["country"], errors = Errors(), hasErrors = false });
                 }
             });
 

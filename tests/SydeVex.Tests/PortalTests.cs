@@ -23,10 +23,10 @@ namespace SydeVex.Tests
         public void Overview_sums_up_the_account_and_logs_out()
         {
             Assert.True(Shows("1002003004005006") && Shows("$2,500.75") && Shows("Active"));
-            Assert.Equal("1", Text("pendingPayments"));
+            Assert.Equal("2", Text("pendingPayments"));
             Assert.Equal("1", Text("pendingDrafts"));
             Assert.Equal("Authorization Required", Text("recentlyTransactionLbl"));
-            Assert.Equal("2", Text("recentlyCompleted"));
+            Assert.Equal("3", Text("recentlyCompleted"));
             Assert.Equal("App Version: 1.0.0.00", Text("appVersionText"));
 
             driver.Tap("logout.png");
@@ -42,7 +42,7 @@ namespace SydeVex.Tests
         public void Completed_lists_filters_expands_and_prints_a_statement()
         {
             driver.Tab("Completed");
-            Assert.Equal("Displaying 1- 3 of 3 Completed Transactions", Text("headingText"));
+            Assert.Equal("Displaying 1- 4 of 4 Completed Transactions", Text("headingText"));
             Assert.False(Shows("Internal transfer"));
 
             driver.Tap("City Credit");
@@ -61,14 +61,14 @@ namespace SydeVex.Tests
         public void Scheduled_authorizes_payments_and_prints_a_statement()
         {
             driver.Tab("Scheduled");
-            Assert.Equal("Displaying 1- 3 of 3 Scheduled Transactions", Text("headingText"));
+            Assert.Equal("Displaying 1- 4 of 4 Scheduled Transactions", Text("headingText"));
             driver.Tap("check_box_empty.png");
             driver.Tap("Save");
             Alert("Authorization(s) request submitted successfully.", "Ok");
 
             driver.Start();
             driver.Tab("Scheduled");
-            Assert.Single(driver.Views(), view => ((view.Element as Image)?.Source as FileImageSource)?.File == "check_box_empty.png");
+            Assert.Equal(2, driver.Views().Count(view => ((view.Element as Image)?.Source as FileImageSource)?.File == "check_box_empty.png"));
 
             driver.Tap("download.png");
             Assert.EndsWith("scheduled-transactions.pdf", Phone.Downloads.Last());
