@@ -47,9 +47,15 @@ namespace SydeVex.Tests
         {
             driver.Tap("Sign Up Here");
             driver.Type("txtUserName", "alee");
+            driver.Type("txtVerifyUserName", "alex");
+            driver.Tap("SIGN UP");
+            Alert("User Name and Verify User Name not matched.");
             driver.Type("txtVerifyUserName", "alee");
             driver.Type("txtPassword", "Secret#2026");
             driver.Type("txtVerifyPassword", "Secret#2026");
+            driver.Type("txtAccountNo", "300400");
+            driver.Tap("SIGN UP");
+            Alert("The Account Number must be 16 characters long.");
             driver.Type("txtAccountNo", "3004005006007008");
             driver.Type("txtSSN", "0000");
             driver.Tap("SIGN UP");
