@@ -130,7 +130,7 @@ namespace SydeVex.Host
                         text.AppendLine($"  entry{id}: {(entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? "***" : entry.Text)}{(entry.IsEnabled ? "" : " (read-only)")}"); break;
                     case Button button:
                         text.AppendLine($"  button{id}: [{button.Text}]"); break;
-                    case Image image when image.Source is FileImageSource file && TakesTaps(image):
+                    case Image image when image.Source is FileImageSource file && Tappable(image) != null:
                         text.AppendLine($"  image{id}: {file.File}"); break;
                     case Picker picker:
                         text.AppendLine($"  picker{id}: {picker.SelectedItem}"); break;
@@ -151,10 +151,12 @@ namespace SydeVex.Host
         /// </summary>
         public Element Find(string target)
         {
-            var named = Names().FirstOrDefault(pair => pair.Value == target).Key;
+            var names = Names();
+            var named = names.FirstOrDefault(pair => pair.Value == target).Key;
             if (named != null)
                 return named;
-            var views = Views();
+            var views = new List<(Element Element, string Name)>();
+            Walk(CurrentPage, names, views);
             var parts = target.Split('#');
             var index = parts.Length > 1 ? int.Parse(parts[1]) - 1 : 0;
             return views.Select(view => view.Element)
@@ -162,12 +164,13 @@ namespace SydeVex.Host
                 .Skip(index).FirstOrDefault() ?? throw new ArgumentException("nothing shown as " + target);
         }
 
-        static bool TakesTaps(Element element)
+        /// <summary>The nearest view at or above the element that has a tap recognizer.</summary>
+        static View Tappable(Element element)
         {
             for (; element != null; element = element.Parent)
-                if ((element as View)?.GestureRecognizers.Count > 0)
-                    return true;
-            return false;
+                if ((element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().Any() == true)
+                    return (View)element;
+            return null;
         }
 
         /// <summary>Types the text into an entry one key at a time, after clearing it.</summary>
@@ -189,17 +192,9 @@ namespace SydeVex.Host
                     ((IButtonController)button).SendClicked();
                 return;
             }
-            for (; element != null; element = element.Parent)
-            {
-                var tap = (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
-                if (tap != null)
-                {
-                    if (((View)element).IsEnabled && !((View)element).InputTransparent)
-                        tap.SendTapped((View)element);
-                    return;
-                }
-            }
-            throw new ArgumentException(target + " takes no taps");
+            var view = Tappable(element) ?? throw new ArgumentException(target + " takes no taps");
+            if (view.IsEnabled && !view.InputTransparent)
+                view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
         });
 
         /// <summary>Picks the item that starts with the given text.</summary>

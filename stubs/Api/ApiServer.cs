@@ -148,17 +148,21 @@ namespace SydeVex.Api
                 };
             }
 
-            // Routes under /api and the signed-in useraccess ones need a live bearer token.
+            // Routes under /api and the signed-in useraccess ones need a live bearer token, and
+            // /api/clients/{id}/... serves the signed-in account alone.
             app.Use((context, next) =>
             {
                 var path = context.Request.Path.Value.ToLowerInvariant();
                 var open = path == "/token" || path == "/register" || path == "/useraccess/lostpassword" || path == "/useraccess/userlogininfo" || path.StartsWith("/api/branding");
-                if (!open && Caller(context) == null)
-                {
+                var caller = Caller(context);
+                var segments = path.Split('/');
+                if (!open && caller == null)
                     context.Response.StatusCode = StatusCodes.Status401Unauthorized;
-                    return Task.CompletedTask;
-                }
-                return next(context);
+                else if (segments.Length > 3 && segments[2] == "clients" && segments[3] != caller.AccountId)
+                    context.Response.StatusCode = StatusCodes.Status403Forbidden;
+                else
+                    return next(context);
+                return Task.CompletedTask;
             });
 
             app.MapPost("/token", (HttpRequest request) =>
@@ -275,35 +279,22 @@ namespace SydeVex.Api
 
             app.MapGet("/api/branding/{brand}", (string brand) => brand == seed.Brand["brandingIdentifier"] ? Results.Json(seed.Brand) : Results.NotFound());
 
-            app.MapGet("/api/clients/{id}", (HttpContext context, string id) =>
-                id == Caller(context).AccountId ? Results.Json(ClientJson(ClientOf(Caller(context)))) : Results.Forbid());
+            app.MapGet("/api/clients/{id}", (HttpContext context) => Results.Json(ClientJson(ClientOf(Caller(context)))));
 
             app.MapGet("/api/clients/{id}/contacts", (HttpContext context, string id) =>
-            {
-                if (id != Caller(context).AccountId)
-                    return Results.Forbid();
-                return Results.Json(ClientOf(Caller(context)).Contacts.Select(contact => new { id, firstName = contact["firstName"], middleInitial = contact["middleInitial"], lastName = contact["lastName"], errors = Errors(), hasErrors = false, hasWarnings = false }));
-            });
+                Results.Json(ClientOf(Caller(context)).Contacts.Select(contact => new { id, firstName = contact["firstName"], middleInitial = contact["middleInitial"], lastName = contact["lastName"], errors = Errors(), hasErrors = false, hasWarnings = false })));
 
             app.MapGet("/api/clients/{id}/addresses", (HttpContext context, string id) =>
-            {
-                if (id != Caller(context).AccountId)
-                    return Results.Forbid();
-                return Results.Json(ClientOf(Caller(context)).Addresses.Select((address, index) => new { Type = index, TypeDescription = address["type"], Line1 = address["line1"], Line2 = address["line2"], City = address["city"], State = address["state"], Zipcode = address["zipcode"], Country = address["country"], Id = id, Errors = Errors() }));
-            });
+                Results.Json(ClientOf(Caller(context)).Addresses.Select((address, index) => new { Type = index, TypeDescription = address["type"], Line1 = address["line1"], Line2 = address["line2"], City = address["city"], State = address["state"], Zipcode = address["zipcode"], Country = address["country"], Id = id, Errors = Errors() })));
 
             app.MapGet("/api/clients/{id}/bankaccounts", (HttpContext context, string id) =>
             {
-                if (id != Caller(context).AccountId)
-                    return Results.Forbid();
                 var bank = ClientOf(Caller(context)).Bank;
                 return Results.Json(new[] { new { id, bankName = bank["bankName"], accountNumber = bank["accountNumber"], routingNumber = bank["routingNumber"], accountType = bank["accountType"], errors = Errors(), hasErrors = false } });
             });
 
-            app.MapGet("/api/clients/{id}/ClientTransactions", (HttpContext context, string id, string searchType, string startDate, string endDate) =>
+            app.MapGet("/api/clients/{id}/ClientTransactions", (string id, string searchType, string startDate, string endDate) =>
             {
-                if (id != Caller(context).AccountId)
-                    return Results.Forbid();
                 DateTime? Day(string text) => DateTime.TryParseExact(text, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var day) ? day : null;
                 var scheduled = string.Equals(searchType, "Scheduled", StringComparison.OrdinalIgnoreCase);
                 DateTime? start = Day(startDate), end = Day(endDate);
