@@ -11,6 +11,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
@@ -87,6 +89,9 @@ namespace SydeVex.Api
     public static class ApiServer
     {
         const int TokenSeconds = 3600;
+        const int RefreshTokenDays = 14;
+        // Tokens carry their kind, expiry and user name, signed with this key, so they outlive a restart.
+        static readonly byte[] TokenKey = Encoding.UTF8.GetBytes("SydeVex API stand-in token key");
         const int MaxAnswerAttempts = 3;
 
         /// <summary>Mail the server has sent: (user name, text).</summary>
@@ -98,8 +103,6 @@ namespace SydeVex.Api
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
             var app = builder.Build();
             var seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(dataFile), new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
-            var tokens = new ConcurrentDictionary<string, (User User, DateTime Expires)>();
-            var refreshTokens = new ConcurrentDictionary<string, User>();
             var gate = new object();
 
             // The app joins "/useraccess/..." onto a base that ends in a slash.
@@ -110,10 +113,37 @@ namespace SydeVex.Api
             });
             app.UseRouting();
 
+            string Sign(string kind, User user, DateTime expires)
+            {
+                var payload = Encoding.UTF8.GetBytes(kind + "|" + expires.Ticks + "|" + user.UserName);
+                return Convert.ToHexString(payload) + "." + Convert.ToHexString(HMACSHA256.HashData(TokenKey, payload));
+            }
+
+            // The user a token of that kind names, when its signature and expiry are good and the user exists.
+            User Verify(string kind, string token)
+            {
+                var parts = token.Split('.');
+                try
+                {
+                    var payload = Convert.FromHexString(parts[0]);
+                    if (parts.Length != 2 || !CryptographicOperations.FixedTimeEquals(Convert.FromHexString(parts[1]), HMACSHA256.HashData(TokenKey, payload)))
+                        return null;
+                    var fields = Encoding.UTF8.GetString(payload).Split('|', 3);
+                    if (fields[0] != kind || long.Parse(fields[1]) <= DateTime.UtcNow.Ticks)
+                        return null;
+                    lock (gate)
+                        return seed.Users.FirstOrDefault(user => user.UserName == fields[2]);
+                }
+                catch (FormatException)
+                {
+                    return null;
+                }
+            }
+
             User Caller(HttpContext context)
             {
                 var header = context.Request.Headers.Authorization.ToString();
-                return header.StartsWith("Bearer ") && tokens.TryGetValue(header.Substring(7), out var token) && token.Expires > DateTime.UtcNow ? token.User : null;
+                return header.StartsWith("Bearer ") ? Verify("access", header.Substring(7)) : null;
             }
 
             Client ClientOf(User user) => seed.Clients.First(client => client.Id == user.AccountId);
@@ -122,10 +152,8 @@ namespace SydeVex.Api
 
             object Issue(User user)
             {
-                var access = Guid.NewGuid().ToString("N");
-                var refresh = Guid.NewGuid().ToString("N");
-                tokens[access] = (user, DateTime.UtcNow.AddSeconds(TokenSeconds));
-                refreshTokens[refresh] = user;
+                var access = Sign("access", user, DateTime.UtcNow.AddSeconds(TokenSeconds));
+                var refresh = Sign("refresh", user, DateTime.UtcNow.AddDays(RefreshTokenDays));
                 return new { access_token = access, token_type = "bearer", expires_in = TokenSeconds, refresh_token = refresh, UserName = user.UserName, AccountId = user.AccountId, IsTempPassword = user.TempPassword ? "Y" : "N" };
             }
 
@@ -173,8 +201,8 @@ namespace SydeVex.Api
                     User user = null;
                     if (form["grant_type"] == "password")
                         user = seed.Users.FirstOrDefault(candidate => string.Equals(candidate.UserName, form["username"], StringComparison.OrdinalIgnoreCase) && candidate.Password == form["password"]);
-                    else if (form["grant_type"] == "refresh_token" && refreshTokens.TryRemove(form["refresh_token"].ToString(), out var refreshed))
-                        user = refreshed;
+                    else if (form["grant_type"] == "refresh_token")
+                        user = Verify("refresh", form["refresh_token"].ToString());
                     return user == null
                         ? Results.BadRequest(new { error = "invalid_grant", error_description = "The user name or password is incorrect." })
                         : Results.Json(Issue(user));
