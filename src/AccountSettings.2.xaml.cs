@@ -60,10 +60,10 @@ namespace SydeVex
 				chooseQstn2Lbl.Text = selectedValue;
 			}
 
-			// Save is enabled when any of the three question labels differs from the baselines set
-			// in GetSecurityQuestionsAnswers. Picking the original question back, with the other
-			// two unchanged, makes save InputTransparent again.
-			if (getQstn2 != chooseQstn2Lbl.Text || getQstn1 != chooseQstn1Lbl.Text || getQstn3 != chooseQstn3Lbl.Text)
+			// Save is enabled when any of the three question labels or answers differs from the
+			// baselines set in GetSecurityQuestionsAnswers. Picking the original question back, with
+			// nothing else changed, makes save InputTransparent again.
+			if (getQstn2 != chooseQstn2Lbl.Text || getQstn1 != chooseQstn1Lbl.Text || getQstn3 != chooseQstn3Lbl.Text || getAns2 != txtAns2.Text || getAns1 != txtAns1.Text || getAns3 != txtAns3.Text)
 			{
 				saveBtn.InputTransparent = false;
 			}
@@ -94,7 +94,7 @@ namespace SydeVex
 				chooseQstn3Lbl.Text = selectedValue;
 			}
 
-			if (getQstn2 != chooseQstn2Lbl.Text || getQstn1 != chooseQstn1Lbl.Text || getQstn3 != chooseQstn3Lbl.Text)
+			if (getQstn2 != chooseQstn2Lbl.Text || getQstn1 != chooseQstn1Lbl.Text || getQstn3 != chooseQstn3Lbl.Text || getAns2 != txtAns2.Text || getAns1 != txtAns1.Text || getAns3 != txtAns3.Text)
 			{
 				saveBtn.InputTransparent = false;
 			}
@@ -162,9 +162,9 @@ namespace SydeVex
 		/// <param name="e">E.</param>
 		void txtAns3_TextChanged(object sender, TextChangedEventArgs e)
 		{
-			// Compares only the answers with their loaded baselines; question changes are judged
-			// by the picker handlers, so each handler sets saveBtn from its own comparison alone.
-			if (getAns2 != txtAns2.Text || getAns1 != txtAns1.Text || getAns3 != txtAns3.Text)
+			// Compares the answers and the questions with their loaded baselines, so an unsaved
+			// question change keeps save tappable.
+			if (getAns2 != txtAns2.Text || getAns1 != txtAns1.Text || getAns3 != txtAns3.Text || getQstn2 != chooseQstn2Lbl.Text || getQstn1 != chooseQstn1Lbl.Text || getQstn3 != chooseQstn3Lbl.Text)
 			{
 				saveBtn.InputTransparent = false;
 			}
@@ -182,7 +182,7 @@ namespace SydeVex
 		/// <param name="e">E.</param>
 		void txtAns1_TextChanged(object sender, TextChangedEventArgs e)
 		{
-			if (getAns2 != txtAns2.Text || getAns1 != txtAns1.Text || getAns3 != txtAns3.Text)
+			if (getAns2 != txtAns2.Text || getAns1 != txtAns1.Text || getAns3 != txtAns3.Text || getQstn2 != chooseQstn2Lbl.Text || getQstn1 != chooseQstn1Lbl.Text || getQstn3 != chooseQstn3Lbl.Text)
 			{
 				saveBtn.InputTransparent = false;
 			}
@@ -200,7 +200,7 @@ namespace SydeVex
 		/// <param name="e">E.</param>
 		void txtAns2_TextChanged(object sender, TextChangedEventArgs e)
 		{
-			if (getAns2 != txtAns2.Text || getAns1 != txtAns1.Text || getAns3 != txtAns3.Text)
+			if (getAns2 != txtAns2.Text || getAns1 != txtAns1.Text || getAns3 != txtAns3.Text || getQstn2 != chooseQstn2Lbl.Text || getQstn1 != chooseQstn1Lbl.Text || getQstn3 != chooseQstn3Lbl.Text)
 			{
 				saveBtn.InputTransparent = false;
 			}
@@ -252,25 +252,21 @@ namespace SydeVex
 			}
 
 
-			// When the new password is empty after trimming, none of the checks below run and
-			// ChangePassword is still reached.
-			if (!string.IsNullOrEmpty(txtNewPswrd.Text))
+			// A new password that is empty after trimming fails CheckValidPassword too.
+			if (!CommonLib.CheckValidPassword(txtNewPswrd.Text))
 			{
-				if (!CommonLib.CheckValidPassword(txtNewPswrd.Text))
-				{
-					await Application.Current.MainPage.DisplayAlert("", "Your Password should include one uppercase letter, one special character, and should be at least 8 characters in length", "OK");
-					txtNewPswrd.Focus();
-					return;
-				}
+				await Application.Current.MainPage.DisplayAlert("", "Your Password should include one uppercase letter, one special character, and should be at least 8 characters in length", "OK");
+				txtNewPswrd.Focus();
+				return;
+			}
 
-				else if (txtNewPswrd.Text != txtConfirmNewPswrd.Text)
-				{
-					// Reached only after the new password passed CheckValidPassword; the
-					// confirmation must match it exactly, with both already trimmed.
-					await Application.Current.MainPage.DisplayAlert("", "New password and confirm password not matched.", "OK");
-					txtConfirmNewPswrd.Focus();
-					return;
-				}
+			else if (txtNewPswrd.Text != txtConfirmNewPswrd.Text)
+			{
+				// Reached only after the new password passed CheckValidPassword; the
+				// confirmation must match it exactly, with both already trimmed.
+				await Application.Current.MainPage.DisplayAlert("", "New password and confirm password not matched.", "OK");
+				txtConfirmNewPswrd.Focus();
+				return;
 			}
 			// ChangePassword is called without await, so this handler returns before the change
 			// finishes.
@@ -476,6 +472,11 @@ namespace SydeVex
 								LoaderPopup.CloseAllPopup();
 							}
 						}
+						else
+						{
+							LoaderPopup.CloseAllPopup();
+							await Application.Current.MainPage.DisplayAlert("", "Something went wrong, Please try again later.", "OK");
+						}
 					}
 					else
 					{
@@ -488,11 +489,9 @@ namespace SydeVex
 			}
 			catch (Exception ex)
 			{
-				// The loader is closed and the exception text is shown before the exception is
-				// rethrown.
+				// The loader is closed and the exception text is shown.
 				LoaderPopup.CloseAllPopup();
 				await Application.Current.MainPage.DisplayAlert("", ex.ToString(), "OK");
-				throw;
 			}
 		}
 
@@ -600,7 +599,11 @@ namespace SydeVex
 			await Application.Current.MainPage.Navigation.PushPopupAsync(new LoaderPopup());
 			List<ContactDetails> result = await httpClientBase.GetContactDetails(ApiUrl.BaseUrl + "api/clients/" + loginDetails.account_id + "/contacts");
 
-			if (result[0].errors.Count == 0)
+			if (result.Count == 0)
+			{
+				LoaderPopup.CloseAllPopup();
+			}
+			else if (result[0].errors.Count == 0)
 			{
 				LoaderPopup.CloseAllPopup();
 				txtFirstName1.Text = result[0].firstName;

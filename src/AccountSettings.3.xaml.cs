@@ -77,8 +77,13 @@ namespace SydeVex
             await Application.Current.MainPage.Navigation.PushPopupAsync(new LoaderPopup());
 
             // Only the first element of the returned list is read, both for its errors and for its
-            // data.
+            // data; an empty list, as for a client with no bank account, leaves the fields blank.
             var result = await httpClientBase.GetBankDetails(ApiUrl.BaseUrl + $"api/clients/{loginDetails.account_id}/bankaccounts");
+            if (result.Count == 0)
+            {
+                LoaderPopup.CloseAllPopup();
+                return;
+            }
 
             // An empty errors list means success; otherwise only the first error's message is
             // shown.
@@ -115,12 +120,12 @@ namespace SydeVex
         {
             try
             {
-                // The first eight characters of the account id are sent as lastEightAccountId; for
-                // example "ABCDEFGH1234" gives "ABCDEFGH".
-                var accountId = loginDetails.account_id.Substring(0, 8);
+                // The last eight characters of the account id are sent as lastEightAccountId; for
+                // example "ABCDEFGH1234" gives "EFGH1234".
+                var accountId = loginDetails.account_id.Substring(loginDetails.account_id.Length - 8);
                 // The form-style body pairs the email, that id, the user name, and the current and
-                // new passwords as typed in the fields.
-                var postData = "emailAddress=" + emailAddress + "&lastEightAccountId=" + accountId + "&userName=" + loginDetails.user_name + "&oldPassword=" + txtCurrentPswrd.Text + "&newPassword=" + txtNewPswrd.Text;
+                // new passwords as typed in the fields, each URL-encoded.
+                var postData = "emailAddress=" + Uri.EscapeDataString(emailAddress ?? "") + "&lastEightAccountId=" + accountId + "&userName=" + Uri.EscapeDataString(loginDetails.user_name) + "&oldPassword=" + Uri.EscapeDataString(txtCurrentPswrd.Text) + "&newPassword=" + Uri.EscapeDataString(txtNewPswrd.Text);
 
                 if (!CommonLib.checkconnection())
                 {
@@ -130,8 +135,8 @@ namespace SydeVex
                 await Application.Current.MainPage.Navigation.PushPopupAsync(new LoaderPopup());
 
                 var result = await httpClientBase.ChangePassword(ApiUrl.BaseUrl + $"useraccess/passwordchange", postData);
-                // Each response/body pair is handled on its own; here any status other than OK
-                // goes to UnAuthorize, while the address methods treat only 401 that way.
+                // Each response/body pair is handled on its own; as in the address methods, only
+                // 401 goes to UnAuthorize.
                 foreach (KeyValuePair<HttpResponseMessage, ChangePasswordResponse> item in result)
                 {
                     if (item.Key.StatusCode == HttpStatusCode.OK)
@@ -154,11 +159,21 @@ namespace SydeVex
                                 await DisplayAlert("", item.Value.Errors[0].Message, "OK");
                             }
                         }
+                        else
+                        {
+                            LoaderPopup.CloseAllPopup();
+                            await DisplayAlert("", "Something went wrong, Please try again later.", "OK");
+                        }
+                    }
+                    else if (item.Key.StatusCode == HttpStatusCode.Unauthorized)
+                    {
+                        LoaderPopup.CloseAllPopup();
+                        CommonLib.UnAuthorize();
                     }
                     else
                     {
                         LoaderPopup.CloseAllPopup();
-                        CommonLib.UnAuthorize();
+                        await DisplayAlert("", "Something went wrong, Please try again later.", "OK");
                     }
                 }
             }
@@ -166,7 +181,6 @@ namespace SydeVex
             {
                 LoaderPopup.CloseAllPopup();
                 await Application.Current.MainPage.DisplayAlert("", ex.ToString(), "OK");
-                throw;
             }
         }
         
@@ -214,10 +228,10 @@ namespace SydeVex
                             if (item.Value.errors.Count == 0)
                             {
                                 LoaderPopup.CloseAllPopup();
-                                // An empty email field is sent as null, which concatenates as
-                                // nothing, e.g. "id=42&emailAddress=&phoneNumber=5551234".
-                                var email = !string.IsNullOrEmpty(txtEmail.Text) ? txtEmail.Text : null;
-                                var _postData = "id=" + loginDetails.account_id + "&emailAddress=" + email + "&phoneNumber=" + txtPhone.Text;
+                                // An empty email field is sent as empty, e.g.
+                                // "id=42&emailAddress=&phoneNumber=5551234"; values are URL-encoded.
+                                var email = !string.IsNullOrEmpty(txtEmail.Text) ? txtEmail.Text : "";
+                                var _postData = "id=" + loginDetails.account_id + "&emailAddress=" + Uri.EscapeDataString(email) + "&phoneNumber=" + Uri.EscapeDataString(txtPhone.Text);
                                 // The contact change request is sent only after the address
                                 // request succeeds, and it is started without being awaited.
                                 UpdateClientDetails(companyIdentifier, _postData);
@@ -244,7 +258,6 @@ namespace SydeVex
             {
                 LoaderPopup.CloseAllPopup();
                 await Application.Current.MainPage.DisplayAlert("", ex.ToString(), "OK");
-                throw;
             }
         }
 
@@ -303,7 +316,6 @@ namespace SydeVex
             {
                 LoaderPopup.CloseAllPopup();
                 await Application.Current.MainPage.DisplayAlert("", ex.ToString(), "OK");
-                throw;
             }
         }
     }

@@ -477,10 +477,10 @@ namespace SydeVex
                     {
                         chooseQstn1Lbl.Text = selectedValue;
                     }
-                    // Save accepts taps only when at least one of the three labels differs from
-                    // the getQstn1–getQstn3 snapshot. Restoring all three original questions makes
-                    // it untappable again.
-                    if ((getQstn2 == chooseQstn2Lbl.Text) && (getQstn1 == chooseQstn1Lbl.Text) && (getQstn3 == chooseQstn3Lbl.Text))
+                    // Save accepts taps only when at least one of the three labels or answers
+                    // differs from the getQstn1–getQstn3 and getAns1–getAns3 snapshot. Restoring
+                    // all of them makes it untappable again.
+                    if ((getQstn2 == chooseQstn2Lbl.Text) && (getQstn1 == chooseQstn1Lbl.Text) && (getQstn3 == chooseQstn3Lbl.Text) && getAns1 == txtAns1.Text && getAns2 == txtAns2.Text && getAns3 == txtAns3.Text)
                     {
                         saveBtn.InputTransparent = true;
                     }

@@ -13,6 +13,7 @@ using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Linq;
 using System.Net;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static SydeVex.Repository.CommonLib;
@@ -31,11 +32,11 @@ namespace SydeVex.Views
         /// </summary>
         SaveLoginResponse getLoginDetails = App.Database.GetLoginUser();
         /// <summary>
-        /// Static, so the value is shared across page instances. ChangePassword sends whatever this
-        /// holds when the button is tapped, which may be a value left over if GetClientDetails has
-        /// not finished.
+        /// Static, so the value is shared across page instances. ChangePassword waits for
+        /// clientLookup before it sends this.
         /// </summary>
         public static string emailAddress = string.Empty;
+        Task clientLookup;
         public ChangePasswordPage()
         {
             InitializeComponent();
@@ -43,9 +44,9 @@ namespace SydeVex.Views
             NavigationPage.SetHasNavigationBar(this, false);
             upperLbl.Margin = new Thickness(0, 30, 0, 10);
             // Not awaited, so the page shows and accepts input while the lookup is still running.
-            GetClientDetails();
+            clientLookup = GetClientDetails();
         }
-        private async void GetClientDetails()
+        private async Task GetClientDetails()
         {
             // With no connection, the lookup is skipped silently and emailAddress keeps its
             // current value.
@@ -127,22 +128,18 @@ namespace SydeVex.Views
                     return;
                 }
             }
-            // Format and match checks run only when the new password is non-empty. If it is empty,
-            // the code goes straight to ChangePassword.
-            if (!string.IsNullOrEmpty(txtNewPswrd.Text))
-            {                
-                if (!CheckValidPassword(txtNewPswrd.Text))
-                {
-                    await Application.Current.MainPage.DisplayAlert("", "Your Password should include one uppercase letter, one special character, and should be at least 8 characters in length", "OK");
-                    txtNewPswrd.Focus();
-                    return;
-                }
-                else if(txtNewPswrd.Text != txtConfirmNewPswrd.Text)
-                {
-                    await Application.Current.MainPage.DisplayAlert("", "New password and confirm password not matched.", "OK");
-                    txtConfirmNewPswrd.Focus();
-                    return;
-                }
+            // Format and match checks; a new password that is empty after trimming fails the format.
+            if (!CheckValidPassword(txtNewPswrd.Text))
+            {
+                await Application.Current.MainPage.DisplayAlert("", "Your Password should include one uppercase letter, one special character, and should be at least 8 characters in length", "OK");
+                txtNewPswrd.Focus();
+                return;
+            }
+            else if(txtNewPswrd.Text != txtConfirmNewPswrd.Text)
+            {
+                await Application.Current.MainPage.DisplayAlert("", "New password and confirm password not matched.", "OK");
+                txtConfirmNewPswrd.Focus();
+                return;
             }
             // Not awaited, so this handler returns while the request is still running.
             ChangePassword();
@@ -152,16 +149,17 @@ namespace SydeVex.Views
         {
             try
             {
-                // Takes the first eight characters, so a 12-character id sends characters 0
-                // through 7. An id shorter than eight throws, and the catch below handles it.
-                string accountId = getLoginDetails.account_id.Substring(0, 8);
+                // Takes the last eight characters, so a 12-character id sends characters 4
+                // through 11. An id shorter than eight throws, and the catch below handles it.
+                string accountId = getLoginDetails.account_id.Substring(getLoginDetails.account_id.Length - 8);
 
-                // Values are joined into the form body exactly as they are, with no escaping.
-                var formString = "emailAddress=" + emailAddress +
+                await clientLookup;
+                // Values are URL-encoded into the form body.
+                var formString = "emailAddress=" + Uri.EscapeDataString(emailAddress ?? "") +
                    "&lastEightAccountId=" + accountId +
-                   "&userName=" + getLoginDetails.user_name +
-                   "&oldPassword=" + txtCurrentPswrd.Text +
-                   "&newPassword=" + txtNewPswrd.Text; ;
+                   "&userName=" + Uri.EscapeDataString(getLoginDetails.user_name) +
+                   "&oldPassword=" + Uri.EscapeDataString(txtCurrentPswrd.Text) +
+                   "&newPassword=" + Uri.EscapeDataString(txtNewPswrd.Text); ;
                 if (!CommonLib.checkconnection())
                 {
                     await Application.Current.MainPage.DisplayAlert("", CommonLib.noInternet, "OK");
@@ -171,8 +169,7 @@ namespace SydeVex.Views
                 await Application.Current.MainPage.Navigation.PushPopupAsync(new LoaderPopup());
 
                 var result = await _base.ChangePassword(ApiUrl.BaseUrl + "useraccess/passwordchange", formString);
-                // Each pair holds the HTTP response as Key and the parsed body as Value. An OK
-                // response with a null body shows nothing.
+                // Each pair holds the HTTP response as Key and the parsed body as Value.
                 foreach (var item in result)
                 {
                     if (item.Key.StatusCode == HttpStatusCode.OK)
@@ -196,12 +193,21 @@ namespace SydeVex.Views
                                 await this.DisplayAlert("", item.Value.Errors[0].Message, "OK");
                             }
                         }
+                        else
+                        {
+                            LoaderPopup.CloseAllPopup();
+                            await this.DisplayAlert("", "Something went wrong, Please try again later.", "OK");
+                        }
+                    }
+                    else if (item.Key.StatusCode == HttpStatusCode.Unauthorized)
+                    {
+                        LoaderPopup.CloseAllPopup();
+                        CommonLib.UnAuthorize();
                     }
                     else
                     {
                         LoaderPopup.CloseAllPopup();
-                        // Any status other than 200 is passed to CommonLib.UnAuthorize.
-                        CommonLib.UnAuthorize();
+                        await this.DisplayAlert("", "Something went wrong, Please try again later.", "OK");
                     }
 
                 }
@@ -210,7 +216,6 @@ namespace SydeVex.Views
             {
                 LoaderPopup.CloseAllPopup();
                 await Application.Current.MainPage.DisplayAlert("", ex.ToString(), "OK");
-                throw;
             }
 
         }

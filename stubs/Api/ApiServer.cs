@@ -252,6 +252,8 @@ namespace SydeVex.Api
                     string message = null;
                     if (!string.Equals(user.UserName, form["userName"], StringComparison.OrdinalIgnoreCase))
                         message = "The user name does not match the signed-in user.";
+                    else if (form["lastEightAccountId"] != user.AccountId.Substring(user.AccountId.Length - 8))
+                        message = "The account number does not match the signed-in user.";
                     else if (user.Password != form["oldPassword"])
                         message = "The current password is incorrect.";
                     else if (string.IsNullOrEmpty(form["newPassword"]) || form["newPassword"] == form["oldPassword"])

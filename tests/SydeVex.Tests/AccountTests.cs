@@ -92,12 +92,17 @@ namespace SydeVex.Tests
             Assert.StartsWith("Your Password should include", driver.Alert);
             driver.Answer("OK");
 
-            driver.Type("txtNewPswrd", "Changed#2027");
-            driver.Type("txtConfirmNewPswrd", "Changed#2027");
+            driver.Type("txtNewPswrd", "   ");
+            driver.Tap("changePasswordBtn");
+            Assert.StartsWith("Your Password should include", driver.Alert);
+            driver.Answer("OK");
+
+            driver.Type("txtNewPswrd", "Changed&2027+");
+            driver.Type("txtConfirmNewPswrd", "Changed&2027+");
             driver.Tap("changePasswordBtn");
             Alert("Your password was updated successfully!");
             Assert.Null(App.Database.GetLoginUser());
-            LogIn("jdoe", "Changed#2027");
+            LogIn("jdoe", "Changed&2027+");
             Assert.Equal("ChooseSecurityQuestions", Page);
         }
 

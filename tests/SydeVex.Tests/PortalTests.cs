@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using SydeVex.Host;
 using Xamarin.Forms;
 using Xunit;
@@ -52,6 +53,15 @@ namespace SydeVex.Tests
             driver.Tap("Payment");
             driver.Tap("Apply");
             Assert.Equal("Displaying 1- 1 of 1 Completed Transactions", Text("headingText"));
+            driver.Tap("City Credit");
+            Assert.True(Shows("Settlement"));
+            driver.Tap("filter.png");
+            driver.Tap("Fee");
+            driver.Tap("Apply");
+            driver.Tap("filter.png");
+            driver.Tap("Payment");
+            driver.Tap("Apply");
+            Assert.False(Shows("Settlement"));
 
             driver.Tap("download.png");
             Assert.Equal("%PDF", File.ReadAllText(Phone.Downloads.Last()).Substring(0, 4));
@@ -63,6 +73,13 @@ namespace SydeVex.Tests
             driver.Tab("Scheduled");
             Assert.Equal("Displaying 1- 4 of 4 Scheduled Transactions", Text("headingText"));
             driver.Tap("check_box_empty.png");
+            driver.Tap("filter.png");
+            driver.Tap("Payment");
+            driver.Tap("Apply");
+            Assert.DoesNotContain(driver.Views(), view => ((view.Element as Image)?.Source as FileImageSource)?.File == "check_box_empty.png");
+            driver.Tap("filter.png");
+            driver.Tap("Fee");
+            driver.Tap("Apply");
             driver.Tap("Save");
             Alert("Authorization(s) request submitted successfully.", "Ok");
 
@@ -120,9 +137,16 @@ namespace SydeVex.Tests
             driver.Tap("saveBtn");
             Alert("Update Successful");
 
-            driver.Type("txtCurrentPswrd", "Wrong#2026");
-            driver.Type("txtNewPswrd", "Changed#2027");
+            driver.Type("txtCurrentPswrd", "Secret#2026");
+            driver.Type("txtNewPswrd", "   ");
             driver.Type("txtConfirmNewPswrd", "Changed#2027");
+            driver.Tap("changePasswordBtn");
+            Assert.StartsWith("Your Password should include", driver.Alert);
+            driver.Answer("OK");
+
+            driver.Type("txtCurrentPswrd", "Wrong#2026");
+            driver.Type("txtNewPswrd", "Changed&2027+");
+            driver.Type("txtConfirmNewPswrd", "Changed&2027+");
             driver.Tap("changePasswordBtn");
             Alert("The current password is incorrect.");
             driver.Type("txtCurrentPswrd", "Secret#2026");
@@ -130,8 +154,28 @@ namespace SydeVex.Tests
             Alert("Your password was updated successfully!");
             Assert.Equal("LoginPage", Page);
 
-            LogIn("jdoe", "Changed#2027");
+            LogIn("jdoe", "Changed&2027+");
             Assert.Contains(Text("questionText"), new[] { "What was your first car?", "In what city were you born?", "What is your favorite color?" });
+        }
+
+        [Fact]
+        public void Settings_show_a_failed_request_and_keep_running()
+        {
+            driver.Tab("My Account");
+            driver.Tap("Security");
+            Task.Run(() => api.StopAsync()).Wait();
+            driver.Type("txtCurrentPswrd", "Secret#2026");
+            driver.Type("txtNewPswrd", "Changed#2027");
+            driver.Type("txtConfirmNewPswrd", "Changed#2027");
+            driver.Tap("changePasswordBtn");
+            Assert.StartsWith("System.Net.Http.HttpRequestException", driver.Alert);
+            driver.Answer("OK");
+
+            driver.Type("txtAns1", "Beetle");
+            driver.Tap("saveBtn");
+            Assert.StartsWith("System.Net.Http.HttpRequestException", driver.Alert);
+            driver.Answer("OK");
+            Assert.Equal("AccountSettings", Page);
         }
     }
 }

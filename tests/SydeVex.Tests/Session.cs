@@ -22,7 +22,7 @@ namespace SydeVex.Tests
     public abstract class Session : IDisposable
     {
         static readonly string url;
-        readonly WebApplication api;
+        protected readonly WebApplication api;
         protected readonly Driver driver = new Driver();
 
         static Session()
