@@ -80,7 +80,7 @@ namespace SydeVex
 
         public static List<Models.CompletedClientTransactionModel> completedClientTransactionModels = new List<Models.CompletedClientTransactionModel>();
 
-        public void GeneratePdf()
+        public async void GeneratePdf()
         {
             if (Device.RuntimePlatform == "Android")
             {
@@ -89,7 +89,7 @@ namespace SydeVex
             DependencyInterface.ISystemHelper helper = DependencyService.Get<DependencyInterface.ISystemHelper>();
             // This renders the static completedClientTransactionModels list; the bound List is
             // only checked for null before this is called.
-            PdfSharp.Pdf.PdfDocument document = statementService.GeneratePdf(completedClientTransactionModels);
+            PdfSharp.Pdf.PdfDocument document = await statementService.GeneratePdf(completedClientTransactionModels);
             // A fresh GUID prefix gives each export its own file name.
             var fileName = $"{Guid.NewGuid()}-completed-transactions.pdf";
             var filePath = System.IO.Path.Combine(helper.GetTemporaryDirectory(fileName), fileName);

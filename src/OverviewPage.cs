@@ -3,7 +3,7 @@
  * online, the constructor starts a chain of calls that runs in order: GetClientDetailsAsync, then
  * GetPendingDraftsAysnc, then GetClientIdAsync and GetCompanyDetailssAsync, then either
  * GetRecentlyCompletedTransactionsAsync or GetAuthorizationAsync. Only those last two hide the
- * spinner and reveal the three frames. The steps share loginDetails.account_id, the static
+ * spinner and reveal the three frames; a failure anywhere in the chain hides the spinner too. The steps share loginDetails.account_id, the static
  * companyID, getPolicyData and the text of recentlyTransactionLbl, which is both shown to the user
  * and used to pick the final step. Each step checks connectivity first and shows the offline view
  * instead of making a request.
@@ -159,13 +159,14 @@ namespace SydeVex
                             await DisplayAlert("", "Error retrieving client data", "OK");
                         }
                     }
-                    GetPendingDraftsAysnc();
+                    await GetPendingDraftsAysnc();
                 }
             }
             catch (Exception ex)
             {
-                // Any exception from the requests or the UI updates is shown as its full text in
-                // an alert on the main page.
+                // Any exception from the requests or the UI updates of the whole chain is shown
+                // as its full text in an alert on the main page, and the spinner is hidden.
+                loadDataContentView.IsVisible = false;
                 await Application.Current.MainPage.DisplayAlert("", ex.ToString(), "OK");
             }
         }
@@ -237,7 +238,7 @@ namespace SydeVex
 
         /// <summary>
         /// Thin wrapper: it adds nothing to the result, and any exception from the request reaches
-        /// the caller unchanged.
+        /// the caller unchanged, up to GetClientDetailsAsync, which awaits the chain.
         /// </summary>
         private async Task<List<CompletedTransactionsDetails>> GetClientTransactionsAsync(string searchType, string startDate, string endDate)
         {
@@ -258,7 +259,7 @@ namespace SydeVex
         /// need manual approval under the policy. It sets the third counter, shows the frames and
         /// hides the spinner.
         /// </summary>
-        private async void GetAuthorizationAsync(PolicyData policyData)
+        private async Task GetAuthorizationAsync(PolicyData policyData)
         {
             if (!CommonLib.checkconnection())
             {
@@ -359,7 +360,7 @@ namespace SydeVex
         /// Counts every transaction except type 83 completed from seven days ago through today.
         /// Both dates are taken in UTC, whereas the other loaders use local time.
         /// </summary>
-        private async void GetRecentlyCompletedTransactionsAsync()
+        private async Task GetRecentlyCompletedTransactionsAsync()
         {
             if (!CommonLib.checkconnection())
             {
@@ -408,7 +409,7 @@ namespace SydeVex
         /// Counts scheduled transactions from today through seven days ahead, in local time, into
         /// upcoming deposits and payments. It then continues the chain.
         /// </summary>
-        private async void GetPendingDraftsAysnc()
+        private async Task GetPendingDraftsAysnc()
         {
             if (!CommonLib.checkconnection())
             {
@@ -469,11 +470,11 @@ namespace SydeVex
                 // when no policy matched, goes to the authorization count.
                 if (recentlyTransactionLbl.Text == "Recently Completed Transactions")
                 {
-                    GetRecentlyCompletedTransactionsAsync();
+                    await GetRecentlyCompletedTransactionsAsync();
                 }
                 else
                 {
-                    GetAuthorizationAsync(getPolicyData);
+                    await GetAuthorizationAsync(getPolicyData);
                 }
             }
         }

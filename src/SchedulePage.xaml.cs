@@ -112,7 +112,7 @@ namespace SydeVex
             }
         }
 
-        private void GeneratePdf()
+        private async void GeneratePdf()
         {
             // Android gets a permission request before the file is written.
             if(Device.RuntimePlatform == Device.Android)
@@ -120,7 +120,7 @@ namespace SydeVex
                 DependencyService.Get<IStoragePermissions>().GetContactPermissions();
             }
             var fileHelper = DependencyService.Get<ISystemHelper>();
-            var pdf = statementService.GenerateScheduledTransactionsPdfStatement(scheduledClientTransactionModels);
+            var pdf = await statementService.GenerateScheduledTransactionsPdfStatement(scheduledClientTransactionModels);
            
             // A new GUID in each name keeps repeated exports from overwriting one another in the
             // temporary directory.

@@ -112,8 +112,8 @@ namespace SydeVex
                 Label testLabel = getLabel as Label;
                 string dpText = testLabel.Text;
                 getSortOption = dpText;
-                // The pop-up closes here only when a sort radio is marked, and the type group is
-                // then read on its own.
+                // The pop-up closes here when a sort radio is marked, and the type group is then
+                // read on its own.
                 Application.Current.MainPage.Navigation.PopPopupAsync();
             }
 
@@ -125,7 +125,9 @@ namespace SydeVex
                 var getLabel = stack.Children[1];
                 Label getLabel1 = getLabel as Label;
                 getFilterOption = getLabel1.Text;
-                Application.Current.MainPage.Navigation.PopPopupAsync();
+                // Closes the pop-up unless the sort choice already did.
+                if (getImage == null)
+                    Application.Current.MainPage.Navigation.PopPopupAsync();
             }
         }
 

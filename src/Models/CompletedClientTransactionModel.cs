@@ -104,7 +104,12 @@ namespace SydeVex.Models
         {
             get
             {
-                var strdat = dto.transactionDate.Split(' ');
+                // An empty or date-only value has no time part to read and gets 0 too.
+                var strdat = (dto.transactionDate ?? string.Empty).Split(' ');
+                if (strdat.Length < 3)
+                {
+                    return 0;
+                }
                 var spltDate = strdat[0].Split('-');
                 var spltTime = strdat[1].Split('.');
                 var str = spltDate[0] + "-" + spltDate[1] + "-" + spltDate[2] + " " + spltTime[0] + ":" + spltTime[1] + ":" + spltTime[2] + " " + strdat[2];

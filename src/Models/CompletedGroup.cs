@@ -89,9 +89,7 @@ namespace SydeVex.Models
         {
             if (!CommonLib.checkconnection())
             {
-                // Writes the field rather than the property, so no change notification is raised
-                // for this flag.
-                _internetVisible = true;
+                InternetVisible = true;
                 return;
             }
 
@@ -345,6 +343,12 @@ namespace SydeVex.Models
                         Groups.Clear();
                         foreach (var item in getFilteredList)
                         {
+                            // The rows come from Groups1, so flags set while shown before are
+                            // cleared: each row starts collapsed with its balance hidden.
+                            item.IsViewVisible = false;
+                            item.Expanded = false;
+                            item.StateIcon = "downarrow.png";
+                            item.BalanceVisible = false;
                             Groups.Add(item);
                         }
                         if (Groups.Count > 0)
@@ -380,8 +384,8 @@ namespace SydeVex.Models
         /// <summary>
         /// Works like an accordion: every row other than the tapped one is collapsed, and the
         /// tapped row toggles between expanded with the up icon and collapsed with the down icon,
-        /// so at most one row is open. The row is located in Groups by Id, and that index is then
-        /// used on List.
+        /// so at most one row is open. The row is located in Groups by Id; List shows the same row
+        /// objects, so a List filtered by the subtotal toggle stays as it is.
         /// </summary>
         public System.Windows.Input.ICommand Drop_Image_Command => new Command((getData) =>
         {
@@ -396,22 +400,21 @@ namespace SydeVex.Models
                         Groups[i].IsViewVisible = false;
                         Groups[i].Expanded = false;
                         Groups[i].StateIcon = "downarrow.png";
-                        List = Groups;
                         RaisePropertyChanged(nameof(List));
                     }
                 }
 
-                if (!List[index].IsViewVisible)
+                if (!Groups[index].IsViewVisible)
                 {
-                    List[index].IsViewVisible = true;
-                    List[index].Expanded = true;
-                    List[index].StateIcon = "upcarrot.png";
+                    Groups[index].IsViewVisible = true;
+                    Groups[index].Expanded = true;
+                    Groups[index].StateIcon = "upcarrot.png";
                 }
                 else
                 {
-                    List[index].IsViewVisible = false;
-                    List[index].Expanded = false;
-                    List[index].StateIcon = "downarrow.png";
+                    Groups[index].IsViewVisible = false;
+                    Groups[index].Expanded = false;
+                    Groups[index].StateIcon = "downarrow.png";
                 }
             }
             RaisePropertyChanged(nameof(List));

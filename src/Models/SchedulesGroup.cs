@@ -226,7 +226,7 @@ namespace SydeVex.Models
         {
             if (!CommonLib.checkconnection())
             {
-                _internetVisible = true;
+                InternetVisible = true;
             }
             else
             {
@@ -360,6 +360,7 @@ namespace SydeVex.Models
                         });
 
                         List = Groups;
+                        NoDataVisible = false;
 
                         RaisePropertyChanged("List");
 
@@ -377,8 +378,8 @@ namespace SydeVex.Models
                     }
                     else
                     {
-                        // No scheduled entries: the empty-state message is shown, and List and
-                        // HeadingText keep whatever they held before.
+                        // No scheduled entries: the empty-state message is shown until a load
+                        // returns entries, and List and HeadingText keep whatever they held before.
                         NoDataVisible = true;
                         InternetVisible = false;
                     }
@@ -485,6 +486,10 @@ namespace SydeVex.Models
                         Groups.Clear();
                         foreach (var item in getFilteredList)
                         {
+                            // The rows are Groups1's twins, so a tappable box shows the tick that
+                            // selectedItem holds for the row.
+                            if (item.AuthEnabled)
+                                item.AuthRequired = selectedItem.Any(h => h._Id == item._Id) ? "check_box_filled.png" : "check_box_empty.png";
                             Groups.Add(item);
                         }
 
@@ -634,12 +639,16 @@ namespace SydeVex.Models
                         await SaveAuthtication(_objData);
                     }
 
+                    // The last saved row may be hidden by a type filter.
                     var getSelectedData = Groups.Where(a => a._Id == _objData.id).SingleOrDefault();
-                    getSelectedData.Expanded = !getSelectedData.Expanded;
+                    if (getSelectedData != null)
+                        getSelectedData.Expanded = !getSelectedData.Expanded;
                     await Application.Current.MainPage.DisplayAlert("", "Authorization(s) request submitted successfully.", "Ok");
                     await Application.Current.MainPage.Navigation.PushPopupAsync(new LoaderPopup());
                     IsSuccess = true;
                     SaveBtnEnable = false;
+                    // The submitted rows are not sent again by a later save.
+                    selectedItem.Clear();
                     // The reload replaces Groups and Groups1 with fresh row objects built from
                     // server data.
                     await ExecuteLoadDataCommand();

@@ -3,8 +3,9 @@
  * completed transactions (status C or R) with brand and client address blocks, a balance column
  * and contact text, and ends with a separate page holding the error-resolution notice.
  * GenerateScheduledTransactionsPdfStatement draws every scheduled transaction under an embedded
- * logo. The constructor reads the login record and starts three unawaited loads that fill the
- * branding, client and address fields, which the section helpers read when a statement is drawn.
+ * logo. The constructor reads the login record and starts three loads that fill the branding,
+ * client and address fields; both public methods wait for them before the section helpers read
+ * the fields.
  * Each public method moves a vertical cursor down the page, calls helpers that draw at fixed x
  * positions and the y they are given, and opens a new page with its own XGraphics when the next
  * block would pass the page height.
@@ -13,6 +14,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using SydeVex.Dtos;
 using SydeVex.Models;
 using SydeVex.Repository;
@@ -43,8 +45,7 @@ namespace SydeVex.Services
         private readonly SaveLoginResponse loginDetails;
         /// <summary>
         /// Assigned only when GetBrandingDataAsync's awaited call completes. The
-        /// completed-statement helpers dereference it, so it must be loaded before GeneratePdf
-        /// runs.
+        /// completed-statement helpers dereference it, so GeneratePdf waits for loading first.
         /// </summary>
         private GetBrandData brandingData;
         /// <summary>
@@ -59,16 +60,20 @@ namespace SydeVex.Services
         private AddressDto address;
 
         /// <summary>
-        /// Because this is async void, the caller gets control back at the first await that does
-        /// not finish synchronously and cannot wait on the result. The field is set later, when the
-        /// call completes.
+        /// The three loads, started by the constructor; the public methods await it.
         /// </summary>
-        private async void GetBrandingDataAsync()
+        private readonly Task loading;
+
+        /// <summary>
+        /// The caller gets control back at the first await that does not finish synchronously. The
+        /// field is set later, when the call completes.
+        /// </summary>
+        private async Task GetBrandingDataAsync()
         {
             brandingData = await httpClientBase.GetBrandData();
         }
 
-        private async void GetAddressAsync()
+        private async Task GetAddressAsync()
         {
             address = await httpClientBase.GetAddress();
         }
@@ -77,7 +82,7 @@ namespace SydeVex.Services
         /// Requests the client list for the logged-in account id and keeps only the first entry.
         /// FirstOrDefault leaves clientData null when no client is returned.
         /// </summary>
-        private async void GetClientDataAsync()
+        private async Task GetClientDataAsync()
         {
             var result = await httpClientBase.GetClientDetails(ApiUrl.BaseUrl + $"api/clients/{loginDetails.account_id}");
             clientData = result.FirstOrDefault();
@@ -423,7 +428,8 @@ namespace SydeVex.Services
         private void CreateClientAddressSection(XGraphics graphics, string fontName, int coordY)
         {
             var font = new XFont(fontName, 8, XFontStyle.Regular);
-            var clientFullName = $"{clientData.FirstName} {clientData.LastName}";
+            // clientData is null when the client lookup returned no client.
+            var clientFullName = $"{clientData?.FirstName} {clientData?.LastName}";
             var clientCity = $"{address.City}, {address.State} {address.Zipcode}";
 
             graphics.DrawString(clientFullName, font, new XSolidBrush(XColor.FromArgb(0, 0, 0)),
@@ -525,16 +531,14 @@ namespace SydeVex.Services
         }
 
         /// <summary>
-        /// The three loads start in this order but are not awaited, so the fields they fill are set
-        /// whenever each call completes.
+        /// The three loads start in this order and are not awaited here, so the fields they fill
+        /// are set whenever each call completes.
         /// </summary>
         public StatementService()
         {
             httpClientBase = new HttpClientBase();
             loginDetails = App.Database.GetLoginUser();
-            GetBrandingDataAsync();
-            GetClientDataAsync();
-            GetAddressAsync();
+            loading = Task.WhenAll(GetBrandingDataAsync(), GetClientDataAsync(), GetAddressAsync());
         }
 
         /// <summary>
@@ -543,8 +547,9 @@ namespace SydeVex.Services
         /// sections, adding pages as the cursor nears the bottom. The last page always holds only
         /// the error-resolution notice.
         /// </summary>
-        public PdfDocument GeneratePdf(List<CompletedClientTransactionModel> models)
+        public async Task<PdfDocument> GeneratePdf(List<CompletedClientTransactionModel> models)
         {
+            await loading;
             var systemHelper = DependencyService.Get<DependencyInterface.ISystemHelper>();
             var document = new PdfDocument();
             var page = document.AddPage();
@@ -683,9 +688,10 @@ namespace SydeVex.Services
         /// continuation page repeats the column headers, and the closing notice is added after the
         /// last row.
         /// </summary>
-        public PdfDocument GenerateScheduledTransactionsPdfStatement(
+        public async Task<PdfDocument> GenerateScheduledTransactionsPdfStatement(
             List<ScheduledClientTransactionModel> models)
         {
+            await loading;
             var systemHelper = DependencyService.Get<DependencyInterface.ISystemHelper>();
             var document = new PdfDocument();
             var page = document.AddPage();
@@ -750,9 +756,16 @@ namespace SydeVex.Services
                 coordY += 23;
             }
 
-            // The notice starts 10 points below the slot after the last row and is drawn on
-            // whichever page the table ended, with no look-ahead check before it.
+            // The notice starts 10 points below the slot after the last row, on a new page when
+            // its 62 points would pass the page height.
             coordY += 10;
+            if (coordY + 62 > lastPage.Height)
+            {
+                graphicsList.Add(XGraphics.FromPdfPage(document.AddPage()));
+                lastPage = document.Pages[document.PageCount - 1];
+                lastGraphic = graphicsList.Last();
+                coordY = 50;
+            }
             CreateScheduledInCaseOfSection(lastGraphic, fontName, coordY);
 
             return document;

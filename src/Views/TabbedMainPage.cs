@@ -63,14 +63,18 @@ namespace SydeVex.Views
             CurrentPageChanged += CurrentPageHasChangedAsync;
         }
 
+        string lastTitle;
+
         async void CurrentPageHasChangedAsync(object sender, EventArgs e)
         {
             var tabbedPage = (TabbedPage)sender;
             // Removing spaces turns My Account back into MyAccount so titles match enum names. The
-            // alert appears after the tab has already changed and does not send the user back to
-            // the scheduled tab.
+            // alert appears after the tab has already changed from the scheduled tab and does not
+            // send the user back to it.
             var title = tabbedPage.CurrentPage.Title.Replace(" ", "");
-            if (title != PageTitleType.Scheduled.ToString())
+            var left = lastTitle;
+            lastTitle = title;
+            if (title != PageTitleType.Scheduled.ToString() && left == PageTitleType.Scheduled.ToString())
             {
                 if (SchedulesGroup.IsNotSubmitted)
                 {
