@@ -244,12 +244,12 @@ namespace SydeVex
         {
             try
             {
-                // Builds key=value pairs joined by "&" from the trimmed entries; zipCode is sent
-                // with an empty value.
-                var postData = "userName=" + txtUserName.Text + 
-                    "&password=" + txtPassword.Text +
-                    "&accountId=" + txtAccountNo.Text +
-                    "&lastFourSSN=" + txtSSN.Text + 
+                // Builds key=value pairs joined by "&" from the trimmed entries, each URL-encoded;
+                // zipCode is sent with an empty value.
+                var postData = "userName=" + Uri.EscapeDataString(txtUserName.Text) +
+                    "&password=" + Uri.EscapeDataString(txtPassword.Text) +
+                    "&accountId=" + Uri.EscapeDataString(txtAccountNo.Text) +
+                    "&lastFourSSN=" + Uri.EscapeDataString(txtSSN.Text) +
                     "&zipCode="  ;
                 // When offline, only the noInternet alert is shown and no loader popup is opened.
                 if (!Repository.CommonLib.checkconnection())

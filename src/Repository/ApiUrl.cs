@@ -38,7 +38,7 @@ namespace SydeVex.Repository
 
         public const string UpdatesecurityQuestionsDetails = "useraccess/securityquestions_answers";
 
-        public const string VerifySecurityAnswer = "/useraccess/securityquestion_verify";
+        public const string VerifySecurityAnswer = "useraccess/securityquestion_verify";
 
         public const string GetPhoneNumber = "api/branding/contoso";
 

@@ -50,7 +50,7 @@ namespace SydeVex.Repository
 
         public static bool CheckValidEmail(string Email)
         {
-            bool belem = Regex.IsMatch(Email, @"^([A-Za-z0-9_]+([-+.'][A-Za-z0-9_]+)*)@([A-Za-z0-9_]([-.][A-Za-z0-9_])*)+[.][A-Za-z0-9]{2,16}"); //check Email
+            bool belem = Regex.IsMatch(Email, @"^([A-Za-z0-9_]+([-+.'][A-Za-z0-9_]+)*)@([A-Za-z0-9_]([-.][A-Za-z0-9_])*)+[.][A-Za-z0-9]{2,16}$"); //check Email
             return belem;
         }
 

@@ -126,20 +126,28 @@ namespace SydeVex.Repository
         public async Task<LoginResponse> GetRefereshToken(string url)
         {
             // Needs a saved login, since the stored refresh token is read here; the client_id and
-            // grant_type are fixed, and the token goes into the form body as it is stored.
-            string postData = "refresh_token=" + this.loginDetails.refresh_token + "&grant_type=refresh_token" + "&client_id=ClientWebsite";
+            // grant_type are fixed, and the token goes into the form body URL-encoded.
+            string postData = "refresh_token=" + Uri.EscapeDataString(this.loginDetails.refresh_token) + "&grant_type=refresh_token" + "&client_id=ClientWebsite";
             LoginResponse objData = new LoginResponse();
             var result = await PostAsync(new Uri(url), GetHttpContentForm(postData));
             objData = JsonConvert.DeserializeObject<LoginResponse>(await result.Content.ReadAsStringAsync());
+            // A rejected refresh keeps the saved login as it is.
+            if (!result.IsSuccessStatusCode)
+            {
+                return objData;
+            }
 
             // Replaces the saved login with the refreshed values, mapping UserName to user_name
-            // and AccountId to account_id, so the next SetAuthHeader sends the new access token.
+            // and AccountId to account_id, so the next SetAuthHeader sends the new access token;
+            // the new lifetime counts from now.
             SaveLoginResponse saveLoginResponse = new SaveLoginResponse()
             {
                 access_token = objData.access_token,
                 user_name = objData.UserName,
                 account_id = objData.AccountId,
-                refresh_token = objData.refresh_token
+                refresh_token = objData.refresh_token,
+                expires_in = objData.expires_in,
+                logged_in_time = DateTime.Now
             };
             App.Database.SaveLoggedUser(saveLoginResponse);
             return objData;
@@ -598,13 +606,15 @@ namespace SydeVex.Repository
         /// <returns></returns>
         public async Task<VerifySecurityAnswer> VerifySecrityQuestionAnswer(string securityQuestionId, string securityAnswer)
         {
-            VerifySecurityAnswer objReturn = new VerifySecurityAnswer();
+            // Stays a failed answer unless the service's reply is read, so a failure status or a
+            // timeout never counts as verified.
+            VerifySecurityAnswer objReturn = new VerifySecurityAnswer { hasErrors = true, errors = new List<Error> { new Error { Message = "Something went wrong, Please try again later." } } };
             try
             {
                 SetAuthHeader();
                 // EscapeDataString keeps spaces or slashes inside one path segment, and a null
                 // answer becomes an empty segment: id 2 and "my dog" end in "/2/my%20dog".
-                string url = ApiUrl.BaseUrl + "/useraccess/securityquestion_verify/" + securityQuestionId + "/" + Uri.EscapeDataString(securityAnswer ?? string.Empty);
+                string url = ApiUrl.BaseUrl + ApiUrl.VerifySecurityAnswer + "/" + securityQuestionId + "/" + Uri.EscapeDataString(securityAnswer ?? string.Empty);
 
                 var result = await GetAsync(new Uri(url));
 

@@ -407,12 +407,10 @@ namespace SydeVex.Views
             }
             catch (Exception ex)
             {
-                // Closes the loader before the alert so the message is not hidden behind it, then
-                // rethrows the original exception.
+                // Closes the loader before the alert so the message is not hidden behind it, and
+                // leaves the form as it is for another attempt.
                 LoaderPopup.CloseAllPopup();
                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("", ex.ToString(), "OK");
-
-                throw;
             }
         }
 
@@ -496,7 +494,7 @@ namespace SydeVex.Views
                     {
                         foreach(var questions in items.Value)
                         {
-                            if (!_dictionarySecurityQuestions.Keys.Contains(questions.QuestionId) )
+                            if (!_dictionarySecurityQuestions.Keys.Contains(questions.Questions) )
                             {
                                 _dictionarySecurityQuestions.Add(questions.Questions, questions.QuestionId);
                             }
@@ -639,8 +637,6 @@ namespace SydeVex.Views
             {
                 LoaderPopup.CloseAllPopup();
                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("", ex.ToString(), "OK");
-             
-                throw;
             }
         }
 

@@ -84,7 +84,7 @@ namespace SydeVex.Views
                 // Re-enabled in the finally block, which also runs on the early return when there
                 // is no connection.
                 sendBtn.IsEnabled = false;
-                var postData = "userName=" + txtEmail.Text;
+                var postData = "userName=" + Uri.EscapeDataString(txtEmail.Text);
                 if (!CommonLib.checkconnection()) {
                     await Application.Current.MainPage.DisplayAlert("", CommonLib.noInternet, "OK"); return;
                 }
@@ -93,8 +93,8 @@ namespace SydeVex.Views
                 // close.
                 await Application.Current.MainPage.Navigation.PushPopupAsync(new LoaderPopup());
                 var result = await httpClientBase.ForgotPassword(ApiUrl.BaseUrl + "useraccess/lostpassword", postData);
-                // Only a success status or a 500 status produces a message, and only a success
-                // without warnings also navigates to LoginPage.
+                // Every status produces a message, and only a success without warnings also
+                // navigates to LoginPage; any other status asks the user to call support.
                 if (result.Keys != null) {
                     string customerSupportMessage = "Please call customer support (" + getPhoneNumber + ") to reset your password";
                     foreach (var item in result) {
@@ -108,7 +108,7 @@ namespace SydeVex.Views
                                 LoaderPopup.CloseAllPopup();
                                 await DisplayAlert("", customerSupportMessage, "OK");
                             }
-                        } else if (item.Key.StatusCode == HttpStatusCode.InternalServerError) {
+                        } else {
                             LoaderPopup.CloseAllPopup();
                             await DisplayAlert("", customerSupportMessage, "OK");
                         }

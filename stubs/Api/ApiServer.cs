@@ -105,12 +105,6 @@ namespace SydeVex.Api
             var seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(dataFile), new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
             var gate = new object();
 
-            // The app joins "/useraccess/..." onto a base that ends in a slash.
-            app.Use((context, next) =>
-            {
-                context.Request.Path = new PathString(context.Request.Path.Value.Replace("//", "/"));
-                return next(context);
-            });
             app.UseRouting();
 
             string Sign(string kind, User user, DateTime expires)

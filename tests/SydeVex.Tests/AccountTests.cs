@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using SydeVex.Api;
 using Xunit;
 
@@ -51,8 +52,8 @@ namespace SydeVex.Tests
             driver.Tap("SIGN UP");
             Alert("User Name and Verify User Name not matched.");
             driver.Type("txtVerifyUserName", "alee");
-            driver.Type("txtPassword", "Secret#2026");
-            driver.Type("txtVerifyPassword", "Secret#2026");
+            driver.Type("txtPassword", "Secret&2026+");
+            driver.Type("txtVerifyPassword", "Secret&2026+");
             driver.Type("txtAccountNo", "300400");
             driver.Tap("SIGN UP");
             Alert("The Account Number must be 16 characters long.");
@@ -65,7 +66,7 @@ namespace SydeVex.Tests
             driver.Tap("SIGN UP");
             Alert("Registration Successful");
             Assert.Equal("LoginPage", Page);
-            LogIn("alee");
+            LogIn("alee", "Secret&2026+");
             Assert.Equal("ChooseSecurityQuestions", Page);
         }
 
@@ -150,6 +151,38 @@ namespace SydeVex.Tests
         {
             LogInToTabs();
             Assert.True(App.Database.GetSecurityQuestionAnswer().IsAnswered);
+        }
+
+        [Fact]
+        public void Security_questions_show_a_failed_save_and_keep_running()
+        {
+            LogIn("jroe");
+            driver.Tap("chooseQstn1Lbl");
+            driver.Pick("chooseQstn1", "What was the name");
+            driver.Tap("chooseQstn2Lbl");
+            driver.Pick("chooseQstn2", "In what city");
+            driver.Tap("chooseQstn3Lbl");
+            driver.Pick("chooseQstn3", "What is your favorite");
+            driver.Type("txtAns1", "Rex");
+            driver.Type("txtAns2", "Rome");
+            driver.Type("txtAns3", "Red");
+            Task.Run(() => api.StopAsync()).Wait();
+            driver.Tap("Save");
+            Assert.StartsWith("System.Net.Http.HttpRequestException", driver.Alert);
+            driver.Answer("OK");
+            Assert.Equal("ChooseSecurityQuestions", Page);
+        }
+
+        [Fact]
+        public void Security_answer_check_shows_a_failed_request_and_keeps_running()
+        {
+            LogIn("jdoe");
+            Task.Run(() => api.StopAsync()).Wait();
+            driver.Type("txtAnswer", "Rex");
+            driver.Tap("Submit");
+            Assert.StartsWith("System.Net.Http.HttpRequestException", driver.Alert);
+            driver.Answer("OK");
+            Assert.Equal("ChooseSecurityQuestions", Page);
         }
     }
 }
