@@ -478,12 +478,16 @@ namespace SydeVex
 							await Application.Current.MainPage.DisplayAlert("", "Something went wrong, Please try again later.", "OK");
 						}
 					}
-					else
+					else if (item.Key.StatusCode == HttpStatusCode.Unauthorized)
 					{
-						// Any status other than OK is handed to CommonLib.UnAuthorize after the
-						// loader is closed.
+						// Only 401 is handed to CommonLib.UnAuthorize after the loader is closed.
 						LoaderPopup.CloseAllPopup();
 						CommonLib.UnAuthorize();
+					}
+					else
+					{
+						LoaderPopup.CloseAllPopup();
+						await Application.Current.MainPage.DisplayAlert("", "Something went wrong, Please try again later.", "OK");
 					}
 				}
 			}

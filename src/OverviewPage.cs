@@ -3,10 +3,10 @@
  * online, the constructor starts a chain of calls that runs in order: GetClientDetailsAsync, then
  * GetPendingDraftsAysnc, then GetClientIdAsync and GetCompanyDetailssAsync, then either
  * GetRecentlyCompletedTransactionsAsync or GetAuthorizationAsync. Only those last two hide the
- * spinner and reveal the three frames; a failure anywhere in the chain hides the spinner too. The steps share loginDetails.account_id, the static
- * companyID, getPolicyData and the text of recentlyTransactionLbl, which is both shown to the user
- * and used to pick the final step. Each step checks connectivity first and shows the offline view
- * instead of making a request.
+ * spinner and reveal the three frames; a failure anywhere in the chain hides the spinner too. The
+ * steps share loginDetails.account_id, the static companyID, getPolicyData and the text of
+ * recentlyTransactionLbl, which is both shown to the user and used to pick the final step. Each
+ * step checks connectivity first and shows the offline view instead of making a request.
  */
 using SydeVex.DependencyInterface;
 using SydeVex.Models;

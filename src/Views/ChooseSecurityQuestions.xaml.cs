@@ -351,8 +351,8 @@ namespace SydeVex.Views
         /// Shows a loader popup and posts all three pairs in one request. For each response with
         /// status OK, hasErrors on the first returned item decides the outcome: success disables
         /// Save, shows a message, closes the popup and enters the main page, while failure shows a
-        /// retry message and leaves the form as it is for another attempt. Any other status closes
-        /// the popup and hands off to CommonLib.UnAuthorize.
+        /// retry message and leaves the form as it is for another attempt. A 401 status closes the
+        /// popup and hands off to CommonLib.UnAuthorize; any other status shows the retry message.
         /// </summary>
         private async void UpdateSecurityQuestionsDetails(List<PostSecurityQuestionAnswers> postData)
         {
@@ -398,10 +398,15 @@ namespace SydeVex.Views
                             }
                         }
                     }
-                    else
+                    else if (items.Key.StatusCode == HttpStatusCode.Unauthorized)
                     {
                         LoaderPopup.CloseAllPopup();
                         CommonLib.UnAuthorize();
+                    }
+                    else
+                    {
+                        LoaderPopup.CloseAllPopup();
+                        await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("", "Something went wrong, Please try again later.", "OK");
                     }
                 }
             }
