@@ -108,6 +108,25 @@ namespace SydeVex.Tests
         }
 
         [Fact]
+        public void Change_password_page_shows_a_failed_request_and_keeps_running()
+        {
+            driver.Tap("Forgot Password?");
+            driver.Type("txtEmail", "jdoe");
+            driver.Tap("Send Reset Instructions");
+            driver.Answer("OK");
+            var temporary = ApiServer.Outbox.Last(mail => mail.UserName == "jdoe").Text;
+            LogIn("jdoe", temporary);
+            Task.Run(() => api.StopAsync()).Wait();
+            driver.Type("txtCurrentPswrd", temporary);
+            driver.Type("txtNewPswrd", "Changed#2027");
+            driver.Type("txtConfirmNewPswrd", "Changed#2027");
+            driver.Tap("changePasswordBtn");
+            Assert.StartsWith("System.Net.Http.HttpRequestException", driver.Alert);
+            driver.Answer("OK");
+            Assert.Equal("ChangePasswordPage", Page);
+        }
+
+        [Fact]
         public void Security_questions_are_saved_then_verified_with_limited_attempts()
         {
             LogIn("jroe");

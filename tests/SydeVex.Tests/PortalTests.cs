@@ -101,6 +101,7 @@ namespace SydeVex.Tests
             Alert("The Zip Code must be 5 characters long.");
 
             driver.Type("txtPhone", "5550100777");
+            driver.Type("txtEmail", "jane+1@example.com");
             driver.Type("txtCity", "Chicago");
             driver.Type("txtPinCode", "60601");
             driver.Pick("pickerState", "Indiana");
@@ -112,6 +113,7 @@ namespace SydeVex.Tests
             Assert.Equal("Chicago", Text("txtCity"));
             Assert.Equal("IN", Text("chooseStateLbl"));
             Assert.Equal("(555) 010-0777", Text("txtPhone"));
+            Assert.Equal("jane+1@example.com", Text("txtEmail"));
         }
 
         [Fact]
