@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading.Tasks;
 using SydeVex.Api;
 using Xunit;
 
@@ -116,13 +115,12 @@ namespace SydeVex.Tests
             driver.Answer("OK");
             var temporary = ApiServer.Outbox.Last(mail => mail.UserName == "jdoe").Text;
             LogIn("jdoe", temporary);
-            Task.Run(() => api.StopAsync()).Wait();
+            StopApi();
             driver.Type("txtCurrentPswrd", temporary);
             driver.Type("txtNewPswrd", "Changed#2027");
             driver.Type("txtConfirmNewPswrd", "Changed#2027");
             driver.Tap("changePasswordBtn");
-            Assert.StartsWith("System.Net.Http.HttpRequestException", driver.Alert);
-            driver.Answer("OK");
+            FailedRequestAlert();
             Assert.Equal("ChangePasswordPage", Page);
         }
 
@@ -185,10 +183,9 @@ namespace SydeVex.Tests
             driver.Type("txtAns1", "Rex");
             driver.Type("txtAns2", "Rome");
             driver.Type("txtAns3", "Red");
-            Task.Run(() => api.StopAsync()).Wait();
+            StopApi();
             driver.Tap("Save");
-            Assert.StartsWith("System.Net.Http.HttpRequestException", driver.Alert);
-            driver.Answer("OK");
+            FailedRequestAlert();
             Assert.Equal("ChooseSecurityQuestions", Page);
         }
 
@@ -196,11 +193,10 @@ namespace SydeVex.Tests
         public void Security_answer_check_shows_a_failed_request_and_keeps_running()
         {
             LogIn("jdoe");
-            Task.Run(() => api.StopAsync()).Wait();
+            StopApi();
             driver.Type("txtAnswer", "Rex");
             driver.Tap("Submit");
-            Assert.StartsWith("System.Net.Http.HttpRequestException", driver.Alert);
-            driver.Answer("OK");
+            FailedRequestAlert();
             Assert.Equal("ChooseSecurityQuestions", Page);
         }
     }

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Threading.Tasks;
 using SydeVex.Host;
 using Xamarin.Forms;
 using Xunit;
@@ -165,18 +164,16 @@ namespace SydeVex.Tests
         {
             driver.Tab("My Account");
             driver.Tap("Security");
-            Task.Run(() => api.StopAsync()).Wait();
+            StopApi();
             driver.Type("txtCurrentPswrd", "Secret#2026");
             driver.Type("txtNewPswrd", "Changed#2027");
             driver.Type("txtConfirmNewPswrd", "Changed#2027");
             driver.Tap("changePasswordBtn");
-            Assert.StartsWith("System.Net.Http.HttpRequestException", driver.Alert);
-            driver.Answer("OK");
+            FailedRequestAlert();
 
             driver.Type("txtAns1", "Beetle");
             driver.Tap("saveBtn");
-            Assert.StartsWith("System.Net.Http.HttpRequestException", driver.Alert);
-            driver.Answer("OK");
+            FailedRequestAlert();
             Assert.Equal("AccountSettings", Page);
         }
     }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Rg.Plugins.Popup.Services;
 using SydeVex.Api;
@@ -22,7 +23,7 @@ namespace SydeVex.Tests
     public abstract class Session : IDisposable
     {
         static readonly string url;
-        protected readonly WebApplication api;
+        readonly WebApplication api;
         protected readonly Driver driver = new Driver();
 
         static Session()
@@ -64,6 +65,16 @@ namespace SydeVex.Tests
         {
             Assert.Equal(message, driver.Alert);
             driver.Answer(button);
+        }
+
+        /// <summary>Stops the API, so the next request fails as on a dropped connection.</summary>
+        protected void StopApi() => Task.Run(() => api.StopAsync()).Wait();
+
+        /// <summary>Checks that the open alert shows the failed request and closes it.</summary>
+        protected void FailedRequestAlert()
+        {
+            Assert.StartsWith("System.Net.Http.HttpRequestException", driver.Alert);
+            driver.Answer("OK");
         }
 
         protected void LogIn(string user, string password = "Secret#2026")
