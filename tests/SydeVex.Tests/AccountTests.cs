@@ -85,10 +85,7 @@ namespace SydeVex.Tests
 
             LogIn("jdoe", temporary);
             Assert.Equal("ChangePasswordPage", Page);
-            driver.Type("txtCurrentPswrd", temporary);
-            driver.Type("txtNewPswrd", "weak");
-            driver.Type("txtConfirmNewPswrd", "weak");
-            driver.Tap("changePasswordBtn");
+            ChangePassword(temporary, "weak", "weak");
             Assert.StartsWith("Your Password should include", driver.Alert);
             driver.Answer("OK");
 
@@ -116,10 +113,7 @@ namespace SydeVex.Tests
             var temporary = ApiServer.Outbox.Last(mail => mail.UserName == "jdoe").Text;
             LogIn("jdoe", temporary);
             StopApi();
-            driver.Type("txtCurrentPswrd", temporary);
-            driver.Type("txtNewPswrd", "Changed#2027");
-            driver.Type("txtConfirmNewPswrd", "Changed#2027");
-            driver.Tap("changePasswordBtn");
+            ChangePassword(temporary, "Changed#2027", "Changed#2027");
             FailedRequestAlert();
             Assert.Equal("ChangePasswordPage", Page);
         }

@@ -138,17 +138,11 @@ namespace SydeVex.Tests
             driver.Tap("saveBtn");
             Alert("Update Successful");
 
-            driver.Type("txtCurrentPswrd", "Secret#2026");
-            driver.Type("txtNewPswrd", "   ");
-            driver.Type("txtConfirmNewPswrd", "Changed#2027");
-            driver.Tap("changePasswordBtn");
+            ChangePassword("Secret#2026", "   ", "Changed#2027");
             Assert.StartsWith("Your Password should include", driver.Alert);
             driver.Answer("OK");
 
-            driver.Type("txtCurrentPswrd", "Wrong#2026");
-            driver.Type("txtNewPswrd", "Changed&2027+");
-            driver.Type("txtConfirmNewPswrd", "Changed&2027+");
-            driver.Tap("changePasswordBtn");
+            ChangePassword("Wrong#2026", "Changed&2027+", "Changed&2027+");
             Alert("The current password is incorrect.");
             driver.Type("txtCurrentPswrd", "Secret#2026");
             driver.Tap("changePasswordBtn");
@@ -165,10 +159,7 @@ namespace SydeVex.Tests
             driver.Tab("My Account");
             driver.Tap("Security");
             StopApi();
-            driver.Type("txtCurrentPswrd", "Secret#2026");
-            driver.Type("txtNewPswrd", "Changed#2027");
-            driver.Type("txtConfirmNewPswrd", "Changed#2027");
-            driver.Tap("changePasswordBtn");
+            ChangePassword("Secret#2026", "Changed#2027", "Changed#2027");
             FailedRequestAlert();
 
             driver.Type("txtAns1", "Beetle");

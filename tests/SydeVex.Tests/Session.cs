@@ -77,6 +77,15 @@ namespace SydeVex.Tests
             driver.Answer("OK");
         }
 
+        /// <summary>Fills the three password entries of a change-password form and taps its button.</summary>
+        protected void ChangePassword(string current, string next, string confirm)
+        {
+            driver.Type("txtCurrentPswrd", current);
+            driver.Type("txtNewPswrd", next);
+            driver.Type("txtConfirmNewPswrd", confirm);
+            driver.Tap("changePasswordBtn");
+        }
+
         protected void LogIn(string user, string password = "Secret#2026")
         {
             driver.Type("txtEmail", user);
