@@ -1,7 +1,7 @@
 /*
  * Loads and shows the client's account summary and transaction counts, and offers logout. When
  * online, the constructor starts a chain of calls that runs in order: GetClientDetailsAsync, then
- * GetPendingDraftsAysnc, then GetClientIdAsync and GetCompanyDetailssAsync, then either
+ * GetPendingDraftsAsync, then GetClientIdAsync and GetCompanyDetailsAsync, then either
  * GetRecentlyCompletedTransactionsAsync or GetAuthorizationAsync. Only those last two hide the
  * spinner and reveal the three frames; a failure anywhere in the chain hides the spinner too. The
  * steps share loginDetails.account_id, the static companyID, getPolicyData and the text of
@@ -159,7 +159,7 @@ namespace SydeVex
                             await DisplayAlert("", "Error retrieving client data", "OK");
                         }
                     }
-                    await GetPendingDraftsAysnc();
+                    await GetPendingDraftsAsync();
                 }
             }
             catch (Exception ex)
@@ -189,7 +189,7 @@ namespace SydeVex
                 CompanyDetails result = await httpClientBase.GetCompanyDetails(url);
                 if (result != null)
                 {
-                    await GetCompanyDetailssAsync(result.companyId, result.policyGroupId);
+                    await GetCompanyDetailsAsync(result.companyId, result.policyGroupId);
                 }
             }
         }
@@ -199,7 +199,7 @@ namespace SydeVex
         /// and autoAuthPayments are "y" (any case) is the label "Recently Completed Transactions".
         /// Mixed values, two "n" values or unexpected values all give "Authorization Required".
         /// </summary>
-        private async Task GetCompanyDetailssAsync(string companyId, string policyId)
+        private async Task GetCompanyDetailsAsync(string companyId, string policyId)
         {
             if (!CommonLib.checkconnection())
             {
@@ -409,7 +409,7 @@ namespace SydeVex
         /// Counts scheduled transactions from today through seven days ahead, in local time, into
         /// upcoming deposits and payments. It then continues the chain.
         /// </summary>
-        private async Task GetPendingDraftsAysnc()
+        private async Task GetPendingDraftsAsync()
         {
             if (!CommonLib.checkconnection())
             {

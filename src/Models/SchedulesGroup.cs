@@ -636,7 +636,7 @@ namespace SydeVex.Models
 
                         // Each call is awaited, so requests go out in the order the rows were
                         // ticked.
-                        await SaveAuthtication(_objData);
+                        await SaveAuthorization(_objData);
                     }
 
                     // The last saved row may be hidden by a type filter.
@@ -662,7 +662,7 @@ namespace SydeVex.Models
         /// during the call. A response flagged hasErrors shows its first error message. A thrown
         /// exception closes the loader and shows the exception text.
         /// </summary>
-        private async Task SaveAuthtication(CompletedTransactionsDetails completedTransactions)
+        private async Task SaveAuthorization(CompletedTransactionsDetails completedTransactions)
         {
             try
             {

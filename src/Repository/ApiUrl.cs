@@ -34,9 +34,9 @@ namespace SydeVex.Repository
 
         public const string SecurityQuestionsDetails = "useraccess/securityquestions";
 
-        public const string SecurityAnswersDeatils = "useraccess/securityquestions_answers";
+        public const string SecurityAnswersDetails = "useraccess/securityquestions_answers";
 
-        public const string UpdatesecurityQuestionsDetails = "useraccess/securityquestions_answers";
+        public const string UpdateSecurityQuestionsDetails = "useraccess/securityquestions_answers";
 
         public const string VerifySecurityAnswer = "useraccess/securityquestion_verify";
 

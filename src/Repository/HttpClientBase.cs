@@ -2,7 +2,7 @@
  * Wraps HttpClient to call the web service: each method builds or takes a URL, sends a GET, POST
  * or PUT with a form-encoded or JSON body, and reads the reply with Newtonsoft.Json. The bearer
  * token comes from the login row in App.Database, which loginDetails re-reads on every access. A
- * token saved there, for example by GetRefereshToken, is therefore used by the next SetAuthHeader
+ * token saved there, for example by GetRefreshToken, is therefore used by the next SetAuthHeader
  * call on this instance. Most read methods return an empty or blank object on a failure status and
  * show the slow-network alert on timeout. The update and password methods instead return a
  * one-entry dictionary that keys the parsed body by the raw response, so callers can check the
@@ -123,7 +123,7 @@ namespace SydeVex.Repository
             return objData;
         }
 
-        public async Task<LoginResponse> GetRefereshToken(string url)
+        public async Task<LoginResponse> GetRefreshToken(string url)
         {
             // Needs a saved login, since the stored refresh token is read here; the client_id and
             // grant_type are fixed, and the token goes into the form body URL-encoded.
@@ -373,7 +373,7 @@ namespace SydeVex.Repository
             Dictionary<HttpResponseMessage, List<SecurityQuestionAnswers>> returnResponse = new Dictionary<HttpResponseMessage, List<SecurityQuestionAnswers>>();
             // The URL is built from constants, and the whole answer list is sent as one JSON array
             // by PUT; on a failure status the dictionary holds an empty list.
-            var APIurl = ApiUrl.BaseUrl + ApiUrl.SecurityAnswersDeatils;
+            var APIurl = ApiUrl.BaseUrl + ApiUrl.SecurityAnswersDetails;
 
             SetAuthHeader();
             var json = JsonConvert.SerializeObject(postData);
@@ -604,7 +604,7 @@ namespace SydeVex.Repository
         /// <param name="securityQuestionId"></param>
         /// <param name="securityAnswer"></param>
         /// <returns></returns>
-        public async Task<VerifySecurityAnswer> VerifySecrityQuestionAnswer(string securityQuestionId, string securityAnswer)
+        public async Task<VerifySecurityAnswer> VerifySecurityQuestionAnswer(string securityQuestionId, string securityAnswer)
         {
             // Stays a failed answer unless the service's reply is read, so a failure status or a
             // timeout never counts as verified.

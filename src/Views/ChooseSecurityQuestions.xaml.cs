@@ -608,7 +608,7 @@ namespace SydeVex.Views
                 }
 
                 await Xamarin.Forms.Application.Current.MainPage.Navigation.PushPopupAsync(new LoaderPopup());
-                var result = await httpClientBase.VerifySecrityQuestionAnswer(questionNumber, txtAnswer.Text);
+                var result = await httpClientBase.VerifySecurityQuestionAnswer(questionNumber, txtAnswer.Text);
                 if (result.hasErrors)
                 {
                     // Exact string match with the server's message; any change to that wording
