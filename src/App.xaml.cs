@@ -26,7 +26,7 @@ namespace SydeVex
         /// Field initializers run in order, and this one reads the static field directly, so it
         /// relies on the line above having created the database through the Database property.
         /// </summary>
-        SecurityQuestionsSaved GetSecurityQuestionsDetails = database.GetSecurityQuestionAnswer();
+        SecurityQuestionsSaved savedSecurityAnswer = database.GetSecurityQuestionAnswer();
         public App()
         {
             //Register Syncfusion license
@@ -47,7 +47,7 @@ namespace SydeVex
 
             if (!string.IsNullOrEmpty(getLoginDetails?.access_token))
             {
-                if (GetSecurityQuestionsDetails?.IsAnswered ?? false)
+                if (savedSecurityAnswer?.IsAnswered ?? false)
                 {
 
                     // Holds the expiry moment rather than a span: a login at 10:00 with expires_in

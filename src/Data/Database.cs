@@ -102,7 +102,7 @@ namespace SydeVex.Data
         }
 
         // Add Security Questions
-        public int SaveLoggedUser(SecurityQuestionsSaved objSecurityQuestions)
+        public int SaveSecurityQuestionAnswer(SecurityQuestionsSaved objSecurityQuestions)
         {
             int result = 0;
 
@@ -130,9 +130,9 @@ namespace SydeVex.Data
 
             try
             {
-                var existingUser = database.Table<SecurityQuestionsSaved>().ToList();
+                var existingAnswers = database.Table<SecurityQuestionsSaved>().ToList();
 
-                foreach (SecurityQuestionsSaved item in existingUser)
+                foreach (SecurityQuestionsSaved item in existingAnswers)
                 {
                     // As with the login rows, only the count from the final delete is returned.
                     result = database.Delete(item);

@@ -40,7 +40,7 @@ namespace SydeVex.Repository
 
         public const string VerifySecurityAnswer = "useraccess/securityquestion_verify";
 
-        public const string GetPhoneNumber = "api/branding/contoso";
+        public const string Branding = "api/branding/contoso";
 
         public const string NotificationsDetails = "api/Notifications/";
 

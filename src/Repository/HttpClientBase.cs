@@ -558,7 +558,7 @@ namespace SydeVex.Repository
         /// Get List of Security Questions
         /// </summary>
         /// <returns>Dictionary of the HttpResponseMessage and its list of SecurityQuestionsDetails.</returns>
-        public async Task<Dictionary<HttpResponseMessage, List<SecurityQuestionsDetails>>> GetSecurityAnswersForSecurity()
+        public async Task<Dictionary<HttpResponseMessage, List<SecurityQuestionsDetails>>> GetSecurityQuestionList()
         {
             string url = ApiUrl.BaseUrl + ApiUrl.SecurityQuestionsDetails;
             List<SecurityQuestionsDetails> listQuestions = new List<SecurityQuestionsDetails>();
@@ -647,7 +647,7 @@ namespace SydeVex.Repository
                 SetAuthHeader();
                 // The URL is built from constants only, so no caller input is needed; a blank
                 // GetBrandData comes back on a failure status or timeout.
-                string url = ApiUrl.BaseUrl + ApiUrl.GetPhoneNumber;
+                string url = ApiUrl.BaseUrl + ApiUrl.Branding;
 
                 var result = await GetAsync(new Uri(url));
 

@@ -37,9 +37,9 @@ namespace SydeVex.Views
         /// </summary>
         private void LoadTabbedMainPage()
         {
-            SecurityQuestionsSaved loggedInUserINFO = new SecurityQuestionsSaved();
-            loggedInUserINFO.IsAnswered = true;
-            App.Database.SaveLoggedUser(loggedInUserINFO);
+            SecurityQuestionsSaved securityQuestionsSaved = new SecurityQuestionsSaved();
+            securityQuestionsSaved.IsAnswered = true;
+            App.Database.SaveSecurityQuestionAnswer(securityQuestionsSaved);
 
             Xamarin.Forms.Application.Current.MainPage = new TabbedMainPage();
         }
@@ -489,7 +489,7 @@ namespace SydeVex.Views
 
             layoutLoader.IsVisible = true;
 
-            var result = await httpClientBase.GetSecurityAnswersForSecurity();
+            var result = await httpClientBase.GetSecurityQuestionList();
             foreach (var items in result)
             {
                 if (items.Key.IsSuccessStatusCode)

@@ -19,7 +19,7 @@ namespace SydeVex.Tests
             driver.Start();
             Assert.Equal("ChooseSecurityQuestions", Page);
 
-            App.Database.SaveLoggedUser(new Models.SecurityQuestionsSaved { IsAnswered = true });
+            App.Database.SaveSecurityQuestionAnswer(new Models.SecurityQuestionsSaved { IsAnswered = true });
             var login = App.Database.GetLoginUser();
             login.logged_in_time = DateTime.Now.AddSeconds(-login.expires_in - 1);
             App.Database.SaveLoggedUser(login);
