@@ -3,7 +3,7 @@
  * rows with heading, subtotal and visibility flags. After connectivity and token-expiry checks,
  * records of type 83 are dropped, the rest are wrapped in CompletedClientTransactionModel, sorted
  * newest first and shared through static lists. They are then copied into two separate row sets:
- * Groups, which sort and filter rewrite in place and which List normally points to, and Groups1,
+ * Groups, which sort and filter rewrite in place and which List normally points to, and UnfilteredGroups,
  * the untouched source that type filters start from. The commands toggle the subtotal, open the
  * sort and filter popup and apply its choice when it closes, and expand one row at a time.
  */
@@ -68,10 +68,10 @@ namespace SydeVex.Models
 
         /// <summary>
         /// Both are filled with separate row objects carrying identical values, so expanding a row
-        /// or showing its balance in Groups leaves Groups1 unchanged.
+        /// or showing its balance in Groups leaves UnfilteredGroups unchanged.
         /// </summary>
         ObservableCollection<GetCompletedTransactionsData> Groups = new ObservableCollection<GetCompletedTransactionsData>();
-        ObservableCollection<GetCompletedTransactionsData> Groups1 = new ObservableCollection<GetCompletedTransactionsData>();
+        ObservableCollection<GetCompletedTransactionsData> UnfilteredGroups = new ObservableCollection<GetCompletedTransactionsData>();
 
         /// <summary>
         /// Static, so every instance shares it; each load replaces it and hands the same list to
@@ -147,7 +147,7 @@ namespace SydeVex.Models
                             Id = clientTransactionModel.Id,
                             _Amount = clientTransactionModel.SortableAmount
                         });
-                        Groups1.Add(new GetCompletedTransactionsData
+                        UnfilteredGroups.Add(new GetCompletedTransactionsData
                         {
                             PayeeName = clientTransactionModel.PayeeName,
                             AsciiType = clientTransactionModel.AsciiType,
@@ -282,7 +282,7 @@ namespace SydeVex.Models
 
         /// <summary>
         /// Applies the sort choice first and then the filter choice; both can act in one close. A
-        /// filter rebuilds Groups from Groups1, so it discards any sort just applied and restores
+        /// filter rebuilds Groups from UnfilteredGroups, so it discards any sort just applied and restores
         /// the original newest-first order.
         /// </summary>
         private async void Filter_Page_Disappearing(object sender, EventArgs e)
@@ -339,11 +339,11 @@ namespace SydeVex.Models
                         Enum.TryParse(selectedOption, out type);
                         char getValue = (type == TransactionType.Deposits) ? 'D' : (type == TransactionType.Fee) ? 'F' : (type == TransactionType.Payment) ? 'P' : (type == TransactionType.Advance) ? 'B' : (type == TransactionType.Manual) ? 'M' : (type == TransactionType.Repayment) ? 'C' : (type == TransactionType.Reversal) ? 'R' : 'W';
                         int ValuetoMatch = Convert.ToInt32(getValue);
-                        getFilteredList = Groups1.Where(X => X.AsciiType == ValuetoMatch).ToList();
+                        getFilteredList = UnfilteredGroups.Where(X => X.AsciiType == ValuetoMatch).ToList();
                         Groups.Clear();
                         foreach (var item in getFilteredList)
                         {
-                            // The rows come from Groups1, so flags set while shown before are
+                            // The rows come from UnfilteredGroups, so flags set while shown before are
                             // cleared: each row starts collapsed with its balance hidden.
                             item.IsViewVisible = false;
                             item.Expanded = false;
@@ -367,7 +367,7 @@ namespace SydeVex.Models
                         // All clears both row sets and reloads from the server, restoring every
                         // row in newest-first order; if offline, the load returns early and the
                         // lists stay empty.
-                        Groups1.Clear();
+                        UnfilteredGroups.Clear();
                         Groups.Clear();
                         await Application.Current.MainPage.Navigation.PushPopupAsync(new LoaderPopup(), true);
                         await ExecuteLoadDataCommand();

@@ -3,7 +3,7 @@
  * client's company record, then that company's policy for the client's policy group, then the
  * scheduled transactions from today onward. Each transaction becomes a bindable row. Rows are held
  * twice: in Groups, which the view sees through List and which is re-sorted or filtered in place,
- * and in Groups1, an unfiltered copy that type filters read from. The filter popup hands back its
+ * and in UnfilteredGroups, an unfiltered copy that type filters read from. The filter popup hands back its
  * choices through static fields on SchedulesFilterPage, which are read when the popup closes.
  * Checkbox taps collect rows in selectedItem, and the save command posts an authorization for each
  * of them before reloading the list.
@@ -145,7 +145,7 @@ namespace SydeVex.Models
         /// Unfiltered twin of Groups, holding separate row objects. Type filters read from it, so
         /// earlier filters never shrink the source.
         /// </summary>
-        ObservableCollection<GetScheduledTransactionsData> Groups1 = new ObservableCollection<GetScheduledTransactionsData>();
+        ObservableCollection<GetScheduledTransactionsData> UnfilteredGroups = new ObservableCollection<GetScheduledTransactionsData>();
 
         /// <summary>
         /// Starts the load chain without awaiting it. The object is returned before any data
@@ -219,7 +219,7 @@ namespace SydeVex.Models
         }
         /// <summary>
         /// Third link, also used to refresh after a save and after the "all" filter. It rebuilds
-        /// Groups and Groups1 from the server and points List at the new Groups. When offline it
+        /// Groups and UnfilteredGroups from the server and points List at the new Groups. When offline it
         /// loads nothing.
         /// </summary>
         private async Task ExecuteLoadDataCommand()
@@ -252,7 +252,7 @@ namespace SydeVex.Models
                     // New collections are created rather than cleared, so List has to be
                     // reassigned below for the view to see them.
                     Groups = new ObservableCollection<GetScheduledTransactionsData>();
-                    Groups1 = new ObservableCollection<GetScheduledTransactionsData>();
+                    UnfilteredGroups = new ObservableCollection<GetScheduledTransactionsData>();
 
                     completedTransactionsDetailsList.ForEach(x =>
                     {
@@ -300,9 +300,9 @@ namespace SydeVex.Models
                                 authEnabled = false;
                             }
 
-                            // Groups and Groups1 each get their own row object built from the same
+                            // Groups and UnfilteredGroups each get their own row object built from the same
                             // model, so expanding or ticking a row in Groups leaves its twin
-                            // unchanged. getWholeData keeps the model for the save request.
+                            // unchanged. TransactionModel keeps the model for the save request.
                             Groups.Add(new GetScheduledTransactionsData
                             {
                                 Amount = x.Amount,
@@ -328,9 +328,9 @@ namespace SydeVex.Models
                                 DraftType = x.TypeDesc,
                                 Memo = x.Memo,
                                 _Amount = x.SortableAmount,
-                                getWholeData = x,
+                                TransactionModel = x,
                             });
-                            Groups1.Add(new GetScheduledTransactionsData
+                            UnfilteredGroups.Add(new GetScheduledTransactionsData
                             {
                                 Amount = x.Amount,
                                 AsciiType = x.AsciiType,
@@ -355,7 +355,7 @@ namespace SydeVex.Models
                                 DraftType = x.TypeDesc,
                                 Memo = x.Memo,
                                 _Amount = x.SortableAmount,
-                                getWholeData = x
+                                TransactionModel = x
                             });
                         });
 
@@ -479,14 +479,14 @@ namespace SydeVex.Models
                         // The char widens to its character code to match AsciiType. For example,
                         // "Fee" gives 'F', code 70, so only rows with AsciiType 70 stay.
                         int ValuetoMatch = getValue;
-                        // Filtering reads Groups1, so picking a second type after a first still
-                        // finds every row. The result follows Groups1's date order.
-                        getFilteredList = Groups1.Where(X => X.AsciiType == ValuetoMatch).ToList();
+                        // Filtering reads UnfilteredGroups, so picking a second type after a first still
+                        // finds every row. The result follows UnfilteredGroups' date order.
+                        getFilteredList = UnfilteredGroups.Where(X => X.AsciiType == ValuetoMatch).ToList();
 
                         Groups.Clear();
                         foreach (var item in getFilteredList)
                         {
-                            // The rows are Groups1's twins, so a tappable box shows the tick that
+                            // The rows are UnfilteredGroups' twins, so a tappable box shows the tick that
                             // selectedItem holds for the row.
                             if (item.AuthEnabled)
                                 item.AuthRequired = selectedItem.Any(h => h._Id == item._Id) ? "check_box_filled.png" : "check_box_empty.png";
@@ -509,7 +509,7 @@ namespace SydeVex.Models
                     {
                         // "all" drops both copies and reloads from the server, which also restores
                         // date order.
-                        Groups1.Clear();
+                        UnfilteredGroups.Clear();
                         Groups.Clear();
                         await Application.Current.MainPage.Navigation.PushPopupAsync(new LoaderPopup());
 
@@ -626,7 +626,7 @@ namespace SydeVex.Models
                     CompletedTransactionsDetails _objData = new CompletedTransactionsDetails();
                     for (int i = 0; i < selectedItem.Count; i++)
                     {
-                        ScheduledClientTransactionModel selectedData = (ScheduledClientTransactionModel)selectedItem[i].getWholeData;
+                        ScheduledClientTransactionModel selectedData = (ScheduledClientTransactionModel)selectedItem[i].TransactionModel;
                         _objData.accountId = loginDetails.account_id;
                         _objData.typeDescription = selectedData.TypeDescription;
                         _objData.id = selectedData.Id;
@@ -649,7 +649,7 @@ namespace SydeVex.Models
                     SaveBtnEnable = false;
                     // The submitted rows are not sent again by a later save.
                     selectedItem.Clear();
-                    // The reload replaces Groups and Groups1 with fresh row objects built from
+                    // The reload replaces Groups and UnfilteredGroups with fresh row objects built from
                     // server data.
                     await ExecuteLoadDataCommand();
                     LoaderPopup.CloseAllPopup();
@@ -795,7 +795,7 @@ namespace SydeVex.Models
         /// The source model, kept so the save command can read Id, Type, TypeDescription and
         /// ModifiedBy.
         /// </summary>
-        public ScheduledClientTransactionModel getWholeData { get; set; }
+        public ScheduledClientTransactionModel TransactionModel { get; set; }
 
         public bool IsViewVisible
         {
