@@ -292,9 +292,9 @@ namespace SydeVex
 				entry.Text = val;
 			}
 
-			// When checkVal is false, no comparison runs and the update and reset buttons are left
+			// When addressLoaded is false, no comparison runs and the update and reset buttons are left
 			// as they are.
-			if (checkVal)
+			if (addressLoaded)
 			{
 				// The phone is reduced to its digits before the comparison, so "(12) 34-56" is
 				// compared as "123456" against getPhone.
@@ -460,10 +460,10 @@ namespace SydeVex
 								LoaderPopup.CloseAllPopup();
 								await Application.Current.MainPage.DisplayAlert("", "Update Successful", "OK");
 								saveBtn.InputTransparent = true;
-								// Setting Listcheck to true stops GetSecurityQuestions from
+								// Setting questionsLoaded to true stops GetSecurityQuestions from
 								// appending the question texts to _loadSecurityQuestions again, so
 								// the pickers get no duplicates when questions and answers reload.
-								Listcheck = true;
+								questionsLoaded = true;
 								GetSecurityQuestions();
 							}
 							else
@@ -636,8 +636,8 @@ namespace SydeVex
 
 			List<SecurityQuestionsDetails> result = await httpClientBase.GetSecurityQuestions(ApiUrl.BaseUrl + "useraccess/securityquestions");
 
-			// Each question text is added to the map once. Listcheck decides whether the text is
-			// also appended to the picker list, which is filled only while Listcheck is false.
+			// Each question text is added to the map once. questionsLoaded decides whether the text is
+			// also appended to the picker list, which is filled only while questionsLoaded is false.
 			foreach (var item in result)
 			{
 				if (!_dictionarySecurityQuestions.Keys.Contains(item.Questions))
@@ -645,7 +645,7 @@ namespace SydeVex
 					_dictionarySecurityQuestions.Add(item.Questions, item.QuestionId);
 				}
 
-				if (!Listcheck)
+				if (!questionsLoaded)
 				{
 					_loadSecurityQuestions.Add(item.Questions);
 				}

@@ -51,8 +51,8 @@ namespace SydeVex
                 txtCity.Text = getCity = string.IsNullOrEmpty(address.City) ? "" : address.City;
                 txtPinCode.Text = getZipCode = string.IsNullOrEmpty(address.Zipcode) ? "" : address.Zipcode;
                 chooseStateLbl.Text = getState = string.IsNullOrEmpty(address.State) ? "" : address.State;
-                // checkVal is set only when an address was actually returned.
-                checkVal = true;
+                // addressLoaded is set only when an address was actually returned.
+                addressLoaded = true;
                 // The country is stored but not shown in any control here.
                 getCountry = string.IsNullOrEmpty(address.Country) ? "" : address.Country;
             }
@@ -122,10 +122,10 @@ namespace SydeVex
             {
                 // The last eight characters of the account id are sent as lastEightAccountId; for
                 // example "ABCDEFGH1234" gives "EFGH1234".
-                var accountId = loginDetails.account_id.Substring(loginDetails.account_id.Length - 8);
+                var lastEightAccountId = loginDetails.account_id.Substring(loginDetails.account_id.Length - 8);
                 // The form-style body pairs the email, that id, the user name, and the current and
                 // new passwords as typed in the fields, each URL-encoded.
-                var postData = "emailAddress=" + Uri.EscapeDataString(emailAddress ?? "") + "&lastEightAccountId=" + accountId + "&userName=" + Uri.EscapeDataString(loginDetails.user_name) + "&oldPassword=" + Uri.EscapeDataString(txtCurrentPswrd.Text) + "&newPassword=" + Uri.EscapeDataString(txtNewPswrd.Text);
+                var postData = "emailAddress=" + Uri.EscapeDataString(emailAddress ?? "") + "&lastEightAccountId=" + lastEightAccountId + "&userName=" + Uri.EscapeDataString(loginDetails.user_name) + "&oldPassword=" + Uri.EscapeDataString(txtCurrentPswrd.Text) + "&newPassword=" + Uri.EscapeDataString(txtNewPswrd.Text);
 
                 if (!CommonLib.checkconnection())
                 {

@@ -23,7 +23,7 @@ namespace SydeVex
         public static bool check2 = false;
         public static bool check3 = false;
         public static string emailAddress = string.Empty;
-        public static bool Listcheck = false;
+        public static bool questionsLoaded = false;
         public static string getAns1 = string.Empty;
         public static string getAns2 = string.Empty;
         public static string getAns3 = string.Empty;
@@ -38,7 +38,7 @@ namespace SydeVex
         public static string getZipCode = string.Empty;
         public static string getState = string.Empty;
         public static string getCountry = string.Empty;
-        public static bool checkVal = false;
+        public static bool addressLoaded = false;
         public static bool isReset = false;
         /// <summary>
         /// Created once when the type loads and shared by every page instance; as an

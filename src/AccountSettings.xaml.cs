@@ -5,7 +5,7 @@
  * and then loads that tab's data. When offline, the offline notice replaces the content views. The
  * fields' change handlers compare the current inputs with stored get* snapshot fields. They make
  * the update and reset buttons tappable only when something differs, and they do this only while
- * checkVal is true. The security question pickers work the same way for the save button, and they
+ * addressLoaded is true. The security question pickers work the same way for the save button, and they
  * refuse a question that is already chosen in another slot.
  */
 using SydeVex.CustomControls;
@@ -155,7 +155,7 @@ namespace SydeVex
             chooseStateLbl.Text = Getstate.Remove(Getstate.Length - 1);
             // The same change test appears in every address field handler. Keep them in step if a
             // field is added.
-            if (checkVal == true)
+            if (addressLoaded == true)
             {
                 // Only the digits are compared, so "(555) 010-0199" becomes "5550100199" and
                 // formatting alone never counts as a change. Empty or null text compares as the
@@ -200,7 +200,7 @@ namespace SydeVex
             {
                 // Cleared before the reload, so any field updates made during it do not toggle the
                 // update and reset buttons.
-                checkVal = false;
+                addressLoaded = false;
                 NoInternetContentView.IsVisible = false;
                 firstContentView.IsVisible = true;
                 secondContentView.IsVisible = false;
@@ -213,7 +213,7 @@ namespace SydeVex
             }
         }
         /// <summary>
-        /// Same pattern as firstLbl_Tapped, but with no loader popup and no checkVal reset, and it
+        /// Same pattern as firstLbl_Tapped, but with no loader popup and no addressLoaded reset, and it
         /// loads the bank details.
         /// </summary>
         private void secondLbl_Tapped(object sender, EventArgs e)
@@ -302,15 +302,15 @@ namespace SydeVex
                 {
                 }
                 GetSecurityQuestions();
-                // Listcheck records whether _loadSecurityQuestions holds any entries at the moment
+                // questionsLoaded records whether _loadSecurityQuestions holds any entries at the moment
                 // GetSecurityQuestions returns. With zero entries it is false.
                 if (_loadSecurityQuestions.Count == 0)
                 {
-                    Listcheck = false;
+                    questionsLoaded = false;
                 }
                 else
                 {
-                    Listcheck = true;
+                    questionsLoaded = true;
                 }
             }
         }
@@ -321,7 +321,7 @@ namespace SydeVex
         /// </summary>
         private void Phone_Number_Text_Changed(object sender, EventArgs e)
         {
-            if (checkVal == true)
+            if (addressLoaded == true)
             {
                 string phoneText = !string.IsNullOrEmpty(txtPhone.Text) ? string.Join("", txtPhone.Text.ToCharArray().Where(Char.IsDigit)) : string.Empty;
                 if ((getCity == txtCity.Text) && (getEmail == txtEmail.Text) && (getPhone == phoneText) && (getZipCode == txtPinCode.Text) && (getAddress1 == txtAddress1.Text) && (getAddress2 == txtAddress2.Text) && (getState == chooseStateLbl.Text))
@@ -339,7 +339,7 @@ namespace SydeVex
         /// </summary>
         private void City_Text_Changed(object sender, EventArgs e)
         {
-            if (checkVal == true)
+            if (addressLoaded == true)
             {
                 string phoneText = !string.IsNullOrEmpty(txtPhone.Text) ? string.Join("", txtPhone.Text.ToCharArray().Where(Char.IsDigit)) : string.Empty;
                 if ((getCity == txtCity.Text) && (getEmail == txtEmail.Text) && (getPhone == phoneText) && (getZipCode == txtPinCode.Text) && (getAddress1 == txtAddress1.Text) && (getAddress2 == txtAddress2.Text) && (getState == chooseStateLbl.Text))
@@ -357,7 +357,7 @@ namespace SydeVex
         /// </summary>
         private void Email_Text_Changed(object sender, EventArgs e)
         {
-            if (checkVal == true)
+            if (addressLoaded == true)
             {
                 string phoneText = !string.IsNullOrEmpty(txtPhone.Text) ? string.Join("", txtPhone.Text.ToCharArray().Where(Char.IsDigit)) : string.Empty;
                 if ((getCity == txtCity.Text) && (getEmail == txtEmail.Text) && (getPhone == phoneText) && (getZipCode == txtPinCode.Text) && (getAddress1 == txtAddress1.Text) && (getAddress2 == txtAddress2.Text) && (getState == chooseStateLbl.Text))
@@ -375,7 +375,7 @@ namespace SydeVex
         /// </summary>
         private void Address1_Text_Changed(object sender, EventArgs e)
         {
-            if (checkVal == true)
+            if (addressLoaded == true)
             {
                 string phoneText = !string.IsNullOrEmpty(txtPhone.Text) ? string.Join("", txtPhone.Text.ToCharArray().Where(Char.IsDigit)) : string.Empty;
                 if ((getCity == txtCity.Text) && (getEmail == txtEmail.Text) && (getPhone == phoneText) && (getZipCode == txtPinCode.Text) && (getAddress1 == txtAddress1.Text) && (getAddress2 == txtAddress2.Text) && (getState == chooseStateLbl.Text))
@@ -393,7 +393,7 @@ namespace SydeVex
         /// </summary>
         private void Address2_Text_Changed(object sender, EventArgs e)
         {
-            if (checkVal == true)
+            if (addressLoaded == true)
             {
                 string phoneText = !string.IsNullOrEmpty(txtPhone.Text) ? string.Join("", txtPhone.Text.ToCharArray().Where(Char.IsDigit)) : string.Empty;
                 if ((getCity == txtCity.Text) && (getEmail == txtEmail.Text) && (getPhone == phoneText) && (getZipCode == txtPinCode.Text) && (getAddress1 == txtAddress1.Text) && (getAddress2 == txtAddress2.Text) && (getState == chooseStateLbl.Text))

@@ -48,9 +48,9 @@ namespace SydeVex
             View stateIconData = sender as View;
             // The sender is the tapped Frame, whose BindingContext is the row item supplied by the
             // RepeaterView template.
-            var IconData = stateIconData?.BindingContext as Models.GetCompletedTransactionsData;
-            var iconData = BindingContext as Models.CompletedGroup;
-            iconData.Drop_Image_Command.Execute(IconData);
+            var transaction = stateIconData?.BindingContext as Models.GetCompletedTransactionsData;
+            var completedGroup = BindingContext as Models.CompletedGroup;
+            completedGroup.Drop_Image_Command.Execute(transaction);
         }
 
         private readonly Models.SaveLoginResponse getLoginDetails = App.Database.GetLoginUser();

@@ -132,22 +132,22 @@ namespace SydeVex
                     List<ClientDetails> clientDetailsResult = await httpClientBase.GetClientDetails(ApiUrl.BaseUrl + "api/clients/" + loginDetails.account_id);
                     if(clientDetailsResult != null)
                     { 
-                        var DetailsResult = clientDetailsResult.FirstOrDefault();
+                        var clientDetails = clientDetailsResult.FirstOrDefault();
                     
-                        if (DetailsResult != null)
+                        if (clientDetails != null)
                         {
                             resultAccountSummary = new ObservableCollection<AccountSummary>();
-                            companyID = DetailsResult.CompanyId;
+                            companyID = clientDetails.CompanyId;
                             // Compared case-insensitively against "Y"; any other value, including
                             // an empty one, shows "Closed".
-                            string statusText = DetailsResult.Active.ToUpper() == "Y" ? "Active" : "Closed";
+                            string statusText = clientDetails.Active.ToUpper() == "Y" ? "Active" : "Closed";
                             // For a numeric balance of 1234.5, "{0:n}" gives "1,234.50" under an
                             // en-US culture, shown as "$1,234.50".
-                            string Output = string.Format("{0:n}", DetailsResult.Balance);
+                            string balanceText = string.Format("{0:n}", clientDetails.Balance);
                             resultAccountSummary.Add(new AccountSummary
                             {
-                                AccountNumber = DetailsResult.Id,
-                                Balance = "$" + Output,
+                                AccountNumber = clientDetails.Id,
+                                Balance = "$" + balanceText,
                                 Status = statusText
                             });
                             AccountSummaryList.ItemsSource = resultAccountSummary;
@@ -287,7 +287,7 @@ namespace SydeVex
                             }
                             else
                             {
-                                string Output = string.Format("{0:n}", clientTransaction.amount);
+                                string balanceText = string.Format("{0:n}", clientTransaction.amount);
 
                                 if (ShowAuthorization(policyData, clientTransaction) && clientTransaction.authorized.ToUpper() == "N")
                                 {

@@ -72,11 +72,11 @@ namespace SydeVex
             // that row's data item.
             var currentItem = sender as View;
 
-            var scheduleList =
+            var transaction =
                 currentItem?.BindingContext as GetScheduledTransactionsData;
 
-            SchedulesGroup groupNote = this.BindingContext as SchedulesGroup;
-            groupNote.Drop_Image_Command.Execute(scheduleList);
+            SchedulesGroup schedulesGroup = this.BindingContext as SchedulesGroup;
+            schedulesGroup.Drop_Image_Command.Execute(transaction);
 
         }
 
@@ -87,11 +87,11 @@ namespace SydeVex
             var currentItem = sender as View;
 
 
-            var scheduleList =
+            var transaction =
                 currentItem?.BindingContext as GetScheduledTransactionsData;
 
-            SchedulesGroup groupNote = this.BindingContext as SchedulesGroup;
-            groupNote.Check_Box_Image_Command.Execute(scheduleList);
+            SchedulesGroup schedulesGroup = this.BindingContext as SchedulesGroup;
+            schedulesGroup.Check_Box_Image_Command.Execute(transaction);
         }
 
         private void downloadImage_Tapped(object sender, EventArgs e)

@@ -24,11 +24,11 @@ namespace SydeVex
         public static string getFilterOption = string.Empty;
 
         /// <summary>
-        /// Sort radios in row order Date, Amount, Payee Name, Status; _secondGroup holds the
+        /// Sort radios in row order Date, Amount, Payee Name, Status; _filterImages holds the
         /// transaction-type radios All, Deposits, Fee, Payment.
         /// </summary>
-        System.Collections.Generic.List<Image> _firstGroup = new System.Collections.Generic.List<Image>();
-        System.Collections.Generic.List<Image> _secondGroup = new System.Collections.Generic.List<Image>();
+        System.Collections.Generic.List<Image> _sortImages = new System.Collections.Generic.List<Image>();
+        System.Collections.Generic.List<Image> _filterImages = new System.Collections.Generic.List<Image>();
         public SchedulesFilterPage()
         {
             InitializeComponent();
@@ -36,24 +36,24 @@ namespace SydeVex
             {
                 applyBtn.WidthRequest = 100;
             }
-            _firstGroup.Add(img1);
-            _firstGroup.Add(img2);
-            _firstGroup.Add(img3);
-            _firstGroup.Add(img4);
+            _sortImages.Add(img1);
+            _sortImages.Add(img2);
+            _sortImages.Add(img3);
+            _sortImages.Add(img4);
 
-            _secondGroup.Add(firstImage);
-            _secondGroup.Add(secondImage);
-            _secondGroup.Add(thirdImage);
-            _secondGroup.Add(fourthImage);
+            _filterImages.Add(firstImage);
+            _filterImages.Add(secondImage);
+            _filterImages.Add(thirdImage);
+            _filterImages.Add(fourthImage);
 
             // Each image's parent is its row, with the image at child 0 and the label at child 1.
             // For example, a stored "Amount" matches the row of img2, so only img2 is filled and
             // marked "1", and the others keep their "0" from XAML.
             if(!string.IsNullOrEmpty(getSortOption))
             {
-                for(int i = 0; i < _firstGroup.Count; i++)
+                for(int i = 0; i < _sortImages.Count; i++)
                 {
-                    if(_firstGroup[i].Parent is StackLayout stackLayout)
+                    if(_sortImages[i].Parent is StackLayout stackLayout)
                     {
                         var children = stackLayout.Children;
                         var childLabel = children[1] as Label;
@@ -71,9 +71,9 @@ namespace SydeVex
             }
             if(!string.IsNullOrEmpty(getFilterOption))
             {
-                for(int i = 0; i < _secondGroup.Count; i++)
+                for(int i = 0; i < _filterImages.Count; i++)
                 {
-                    if(_secondGroup[i].Parent is StackLayout stackLayout)
+                    if(_filterImages[i].Parent is StackLayout stackLayout)
                     {
                         var children = stackLayout.Children;
                         var childLabel = children[1] as Label;
@@ -100,7 +100,7 @@ namespace SydeVex
         {
             // SingleOrDefault expects at most one "1" in the group, which the tap handlers keep by
             // clearing the old mark before setting a new one.
-            Image getImage = _firstGroup.Where(l => l.BindingContext.ToString() == "1").SingleOrDefault();
+            Image getImage = _sortImages.Where(l => l.BindingContext.ToString() == "1").SingleOrDefault();
             if (getImage != null)
             {
                 // Image and row share the same ClassId, "1" to "4", so for example img3 with "3"
@@ -117,7 +117,7 @@ namespace SydeVex
                 Application.Current.MainPage.Navigation.PopPopupAsync();
             }
 
-            Image getImage1 = _secondGroup.Where(l => l.BindingContext.ToString() == "1").SingleOrDefault();
+            Image getImage1 = _filterImages.Where(l => l.BindingContext.ToString() == "1").SingleOrDefault();
             if (getImage1 != null)
             {
                 var getLayout = sortingGrid1.Children.Where(c => c.ClassId.ToString() == getImage1.ClassId.ToString()).SingleOrDefault();
@@ -134,7 +134,7 @@ namespace SydeVex
         void Image_Radio_Tapped(object sender, EventArgs e)
         {
             // Clears the group's current mark first, so at most one image in it reads "1".
-            Image getImage = _firstGroup.Where(l => l.BindingContext.ToString() == "1").SingleOrDefault();
+            Image getImage = _sortImages.Where(l => l.BindingContext.ToString() == "1").SingleOrDefault();
             if(getImage != null)
             {
                 getImage.Source = "ic_radio_blank.png";
@@ -153,7 +153,7 @@ namespace SydeVex
         void Image_Radio_Tapped1(object sender, EventArgs e)
         {
             // Same steps as Image_Radio_Tapped, applied to the transaction-type group.
-            Image getImage = _secondGroup.Where(l => l.BindingContext.ToString() == "1").SingleOrDefault();
+            Image getImage = _filterImages.Where(l => l.BindingContext.ToString() == "1").SingleOrDefault();
             if (getImage != null)
             {
                 getImage.Source = "ic_radio_blank.png";

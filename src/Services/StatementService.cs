@@ -347,10 +347,10 @@ namespace SydeVex.Services
         /// </summary>
         private void CreateTableHeaderLineSection(XGraphics graphics, int coordY)
         {
-            var red = XColor.FromArgb(0, 0, 0);
+            var black = XColor.FromArgb(0, 0, 0);
             var rect = new XRect(20, coordY, 560, 2);
 
-            graphics.DrawRectangle(new XSolidBrush(red), rect);
+            graphics.DrawRectangle(new XSolidBrush(black), rect);
         }
 
         /// <summary>
@@ -511,10 +511,10 @@ namespace SydeVex.Services
             var font = new XFont(fontName, 8, XFontStyle.Regular);
             var subfont = new XFont(fontName, 12, XFontStyle.Bold);
 
-            var red = XColor.FromArgb(0, 0, 0);
+            var black = XColor.FromArgb(0, 0, 0);
             var rect = new XRect(20, coordY, 560, 2);
 
-            graphics.DrawRectangle(new XSolidBrush(red), rect);
+            graphics.DrawRectangle(new XSolidBrush(black), rect);
             coordY += 30;
 
             graphics.DrawString("IN CASE OF ERRORS OR QUESTIONS ABOUT YOUR SCHEDULED ACCOUNT ACTIVITY:", subfont,
@@ -527,7 +527,7 @@ namespace SydeVex.Services
             coordY += 15;
             var rect1 = new XRect(20, coordY, 560, 2);
 
-            graphics.DrawRectangle(new XSolidBrush(red), rect1);
+            graphics.DrawRectangle(new XSolidBrush(black), rect1);
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace SydeVex.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChangePasswordPage : ContentPage
     {
-        HttpClientBase _base = new HttpClientBase();
+        HttpClientBase httpClientBase = new HttpClientBase();
         public static string user_name = "";
         /// <summary>
         /// Read from the local database when the page is constructed, before the constructor body
@@ -52,7 +52,7 @@ namespace SydeVex.Views
             // current value.
             if (!CommonLib.checkconnection())
                 return;
-            var result = await _base.GetClientDetails(ApiUrl.BaseUrl + "api/clients/" + getLoginDetails.account_id);
+            var result = await httpClientBase.GetClientDetails(ApiUrl.BaseUrl + "api/clients/" + getLoginDetails.account_id);
             ClientDetails clientDetails = result.FirstOrDefault();
             if (clientDetails != null)
             {
@@ -151,12 +151,12 @@ namespace SydeVex.Views
             {
                 // Takes the last eight characters, so a 12-character id sends characters 4
                 // through 11. An id shorter than eight throws, and the catch below handles it.
-                string accountId = getLoginDetails.account_id.Substring(getLoginDetails.account_id.Length - 8);
+                string lastEightAccountId = getLoginDetails.account_id.Substring(getLoginDetails.account_id.Length - 8);
 
                 await clientLookup;
                 // Values are URL-encoded into the form body.
                 var formString = "emailAddress=" + Uri.EscapeDataString(emailAddress ?? "") +
-                   "&lastEightAccountId=" + accountId +
+                   "&lastEightAccountId=" + lastEightAccountId +
                    "&userName=" + Uri.EscapeDataString(getLoginDetails.user_name) +
                    "&oldPassword=" + Uri.EscapeDataString(txtCurrentPswrd.Text) +
                    "&newPassword=" + Uri.EscapeDataString(txtNewPswrd.Text); ;
@@ -168,7 +168,7 @@ namespace SydeVex.Views
                 // The loader is closed again in the success, error, non-OK and exception branches.
                 await Application.Current.MainPage.Navigation.PushPopupAsync(new LoaderPopup());
 
-                var result = await _base.ChangePassword(ApiUrl.BaseUrl + "useraccess/passwordchange", formString);
+                var result = await httpClientBase.ChangePassword(ApiUrl.BaseUrl + "useraccess/passwordchange", formString);
                 // Each pair holds the HTTP response as Key and the parsed body as Value.
                 foreach (var item in result)
                 {

@@ -29,11 +29,11 @@ namespace SydeVex.Views
         public static string getFilterOption = string.Empty;
 
         /// <summary>
-        /// _firstGroup holds the sort-by images and _secondGroup the transaction-type images, both
+        /// _sortImages holds the sort-by images and _filterImages the transaction-type images, both
         /// in layout order.
         /// </summary>
-        private List<Image> _firstGroup = new List<Image>();
-        private List<Image> _secondGroup = new List<Image>();
+        private List<Image> _sortImages = new List<Image>();
+        private List<Image> _filterImages = new List<Image>();
 
         public CompletedFilterPage()
         {
@@ -45,31 +45,31 @@ namespace SydeVex.Views
                 applyBtn.WidthRequest = 100;
             }
 
-            _firstGroup.Add(img1);
-            _firstGroup.Add(img2);
-            _firstGroup.Add(img3);
-            _firstGroup.Add(img4);
+            _sortImages.Add(img1);
+            _sortImages.Add(img2);
+            _sortImages.Add(img3);
+            _sortImages.Add(img4);
 
-            _secondGroup.Add(firstImage);
-            _secondGroup.Add(secondImage);
-            _secondGroup.Add(thirdImage);
-            _secondGroup.Add(fourthImage);
+            _filterImages.Add(firstImage);
+            _filterImages.Add(secondImage);
+            _filterImages.Add(thirdImage);
+            _filterImages.Add(fourthImage);
 
 
             // Each row's children are the Image at index 0 and the Label at index 1. For example,
             // a saved "Payee Name" matches img3's row, which is then drawn filled.
             if (!String.IsNullOrEmpty(getSortOption))
             {
-                for(int i = 0; i < _firstGroup.Count; i++)
+                for(int i = 0; i < _sortImages.Count; i++)
                 {
-                    StackLayout stack = _firstGroup[i].Parent as StackLayout;
+                    StackLayout stack = _sortImages[i].Parent as StackLayout;
 
                     if (stack != null)
                     {
-                        IList<View> border = stack.Children;
+                        IList<View> children = stack.Children;
 
-                        Label label = border[1] as Label;
-                        Image img = border[0] as Image;
+                        Label label = children[1] as Label;
+                        Image img = children[0] as Image;
 
                         if (label != null)
                         {
@@ -86,16 +86,16 @@ namespace SydeVex.Views
 
             if (!String.IsNullOrEmpty(getFilterOption))
             {
-                for (int i = 0; i < _secondGroup.Count; i++)
+                for (int i = 0; i < _filterImages.Count; i++)
                 {
-                    StackLayout stack = _secondGroup[i].Parent as StackLayout;
+                    StackLayout stack = _filterImages[i].Parent as StackLayout;
 
                     if (stack != null)
                     {
-                        IList<View> border = stack.Children;
+                        IList<View> children = stack.Children;
 
-                        Label label = border[1] as Label;
-                        Image img = border[0] as Image;
+                        Label label = children[1] as Label;
+                        Image img = children[0] as Image;
 
                         if (label != null)
                         {
@@ -120,7 +120,7 @@ namespace SydeVex.Views
         {
             // The tap handlers keep at most one "1" per group. The marked image's ClassId picks
             // the matching row in sortingGrid, so ClassId "2" gives the label "Amount".
-            Image getImage = _firstGroup.Where(l => l.BindingContext.ToString() == "1").ToList().SingleOrDefault();
+            Image getImage = _sortImages.Where(l => l.BindingContext.ToString() == "1").ToList().SingleOrDefault();
 
             if(getImage != null)
             {
@@ -133,7 +133,7 @@ namespace SydeVex.Views
                 getSortOption = selectedLabel.Text;
             }
 
-            Image getImage1 = _secondGroup.Where(l => l.BindingContext.ToString() == "1").ToList().SingleOrDefault();
+            Image getImage1 = _filterImages.Where(l => l.BindingContext.ToString() == "1").ToList().SingleOrDefault();
 
             if (getImage1 != null)
             {
@@ -160,7 +160,7 @@ namespace SydeVex.Views
         /// </summary>
         private void Image_Radio_Tapped(object sender, EventArgs e)
         {
-            Image getImage = _firstGroup.Where(l => l.BindingContext.ToString() == "1").ToList().SingleOrDefault();
+            Image getImage = _sortImages.Where(l => l.BindingContext.ToString() == "1").ToList().SingleOrDefault();
 
             if(getImage != null)
             {
@@ -171,9 +171,9 @@ namespace SydeVex.Views
 
 
             StackLayout stack = sender as StackLayout;
-            IList<View> border = stack.Children;
+            IList<View> children = stack.Children;
 
-            Image selectImage = border[0] as Image;
+            Image selectImage = children[0] as Image;
             selectImage.Source = "ic_radio_filled.png";
             selectImage.BindingContext = "1";
         }
@@ -184,7 +184,7 @@ namespace SydeVex.Views
         private void Image_Radio_Tapped1(object sender, EventArgs e)
         {
 
-            Image getImage = _secondGroup.Where(l => l.BindingContext.ToString() == "1").ToList().SingleOrDefault();
+            Image getImage = _filterImages.Where(l => l.BindingContext.ToString() == "1").ToList().SingleOrDefault();
 
             if (getImage != null)
             {
@@ -195,9 +195,9 @@ namespace SydeVex.Views
 
 
             StackLayout stack = sender as StackLayout;
-            IList<View> border = stack.Children;
+            IList<View> children = stack.Children;
 
-            Image selectImage = border[0] as Image;
+            Image selectImage = children[0] as Image;
             selectImage.Source = "ic_radio_filled.png";
             selectImage.BindingContext = "1";
         }
