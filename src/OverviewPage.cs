@@ -307,10 +307,10 @@ namespace SydeVex
         }
 
         /// <summary>
-        /// Returns true only when the transaction is type 80 or 87 and the policy's
-        /// autoAuthPayments is "N", or when it is type 70 and autoAuthFees is "N", and in either
+        /// Returns true only when the transaction is a Payment or Withdrawal and the policy's
+        /// autoAuthPayments is "N", or when it is a Fee and autoAuthFees is "N", and in either
         /// case authorized is "N" or "Y". Every other combination returns false, including a null
-        /// argument. All comparisons ignore case. For example, type 87 with authorized "n" under
+        /// argument. All comparisons ignore case. For example, a Withdrawal with authorized "n" under
         /// autoAuthPayments "Y" returns false.
         /// </summary>
         public static bool ShowAuthorization(PolicyData companyPolicy, CompletedTransactionsDetails clientTransaction)
@@ -318,36 +318,36 @@ namespace SydeVex
                 if (companyPolicy != null && clientTransaction != null)
                 {
                     if (clientTransaction.authorized.ToUpper() == "N" &&
-                    (clientTransaction.type == 80 || clientTransaction.type == 87) &&
+                    (clientTransaction.type == (int)TransactionType.Payment || clientTransaction.type == (int)TransactionType.Withdrawal) &&
                     companyPolicy.autoAuthPayments.ToUpper() == "Y")
                     {
                         return false;
                     }
                     else if (clientTransaction.authorized.ToUpper() == "N" &&
-                        (clientTransaction.type == 80 || clientTransaction.type == 87) &&
+                        (clientTransaction.type == (int)TransactionType.Payment || clientTransaction.type == (int)TransactionType.Withdrawal) &&
                         companyPolicy.autoAuthPayments.ToUpper() == "N")
                     {
                         return true;
                     }
                     else if (clientTransaction.authorized.ToUpper() == "N" &&
-                        (clientTransaction.type == 70) &&
+                        (clientTransaction.type == (int)TransactionType.Fee) &&
                         companyPolicy.autoAuthFees.ToUpper() == "Y")
                     {
                         return false;
                     }
                     else if (clientTransaction.authorized.ToUpper() == "N" &&
-                         (clientTransaction.type == 70) && companyPolicy.autoAuthFees.ToUpper() == "N")
+                         (clientTransaction.type == (int)TransactionType.Fee) && companyPolicy.autoAuthFees.ToUpper() == "N")
                     {
                         return true;
                     }
                     else if (clientTransaction.authorized.ToUpper() == "Y" &&
-                     (clientTransaction.type == 80 || clientTransaction.type == 87) &&
+                     (clientTransaction.type == (int)TransactionType.Payment || clientTransaction.type == (int)TransactionType.Withdrawal) &&
                      companyPolicy.autoAuthPayments.ToUpper() == "N")
                     {
                         return true;
                     }
                     else if (clientTransaction.authorized.ToUpper() == "Y" &&
-                        (clientTransaction.type == 70) && companyPolicy.autoAuthFees.ToUpper() == "N")
+                        (clientTransaction.type == (int)TransactionType.Fee) && companyPolicy.autoAuthFees.ToUpper() == "N")
                     {
                         return true;
                     }
@@ -435,21 +435,21 @@ namespace SydeVex
                         {
                             // Descriptions are matched case-insensitively. A transaction is
                             // counted as a deposit only if its description contains "draft" and it
-                            // is type 68.
+                            // is of type Deposits.
                             if (clientTransaction.typeDescription.ToLower().Contains("draft"))
                             {
-                                if (clientTransaction.type == 68)
+                                if (clientTransaction.type == (int)TransactionType.Deposits)
                                 {
                                     totalDeposits += 1;
                                 }
                             }
 
                             // A payment needs "payment" or "withdrawal" in the description and
-                            // type 80 or 87. Because the type sets don't overlap, no transaction
-                            // counts twice; "Payment Draft" with type 80 counts only as a payment.
+                            // type Payment or Withdrawal. Because the type sets don't overlap, no
+                            // transaction counts twice; a "Payment Draft" Payment counts only as a payment.
                             if (clientTransaction.typeDescription.ToLower().Contains("payment") || clientTransaction.typeDescription.ToLower().Contains("withdrawal"))
                             {
-                                if (clientTransaction.type == 80 || clientTransaction.type == 87)
+                                if (clientTransaction.type == (int)TransactionType.Payment || clientTransaction.type == (int)TransactionType.Withdrawal)
                                 {
                                     totalPayments += 1;
                                 }

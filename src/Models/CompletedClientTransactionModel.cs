@@ -29,10 +29,10 @@ namespace SydeVex.Models
         /// </summary>
         public string Amount => "$" + string.Format("{0:n}", dto.amount);
         /// <summary>
-        /// Codes 80 and 70 are the same two that CompletedGroup.CalculateTotal subtracts, so red
+        /// Payment and Fee are the same two types that CompletedGroup.CalculateTotal subtracts, so red
         /// amounts are the ones counted negative in the subtotal.
         /// </summary>
-        public Color AmountColor => (dto.type == 80 || dto.type == 70) ? Color.Red : Color.Black;
+        public Color AmountColor => (dto.type == (int)TransactionType.Payment || dto.type == (int)TransactionType.Fee) ? Color.Red : Color.Black;
         public int AsciiType => dto.type;
         /// <summary>
         /// balanceAmount is a string, and a format item applied to a string is ignored, so the raw

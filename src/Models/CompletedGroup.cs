@@ -196,8 +196,8 @@ namespace SydeVex.Models
         }
 
         /// <summary>
-        /// Negates type 70 and 80 amounts by prefixing a minus to the text and parsing it back,
-        /// then sums: rows of 100 and 40, the second of type 70, give Subtotal: $60. The sum is
+        /// Negates Fee and Payment amounts by prefixing a minus to the text and parsing it back,
+        /// then sums: rows of 100 and 40, the second a Fee, give Subtotal: $60. The sum is
         /// printed without fixed decimals, and closing all popups also removes the loader the
         /// caller pushed.
         /// </summary>
@@ -206,7 +206,7 @@ namespace SydeVex.Models
             double subTotal = 0;
             foreach (var item in _list)
             {
-                var amount = (item.AsciiType == 70 || item.AsciiType == 80) ? "-" + item._Amount.ToString() : item._Amount.ToString();
+                var amount = (item.AsciiType == (int)TransactionType.Fee || item.AsciiType == (int)TransactionType.Payment) ? "-" + item._Amount.ToString() : item._Amount.ToString();
                 subTotal += Convert.ToDouble(amount);
             }
             SubTotalText = string.Format($"Subtotal: ${subTotal}");

@@ -291,10 +291,10 @@ namespace SydeVex.Services
                 new XPoint(x, coordY));
 
             x += 120;
-            // Rows whose AsciiType is 70 or 80 show a negative amount built from SortableAmount
+            // Rows whose AsciiType is Fee or Payment show a negative amount built from SortableAmount
             // with the "n" format, for example 1234.5 gives "-$1,234.50" under an en-US culture.
             // Every other type prints the preformatted Amount string unchanged.
-            var amount = model.AsciiType == 70 || model.AsciiType == 80 ? $"-${model.SortableAmount:n}" : model.Amount;
+            var amount = model.AsciiType == (int)TransactionType.Fee || model.AsciiType == (int)TransactionType.Payment ? $"-${model.SortableAmount:n}" : model.Amount;
             graphics.DrawString(amount, font, new XSolidBrush(XColor.FromArgb(0, 0, 0)), new XPoint(x, coordY));
 
             x += 110;
