@@ -125,7 +125,7 @@ namespace SydeVex
 
             // A user name of exactly 16 characters, all digits, is refused; this is the same form
             // as the account number.
-            if (txtUserName.Text.Length == 16)
+            if (txtUserName.Text.Length == restrictAccountNo)
             {
                 if(Repository.CommonLib.IsDigitsOnly(txtUserName.Text))
                 {
