@@ -105,13 +105,8 @@ namespace SydeVex
             {
                 // Image and row share the same ClassId, "1" to "4", so for example img3 with "3"
                 // finds the third row, whose label gives "Payee Name".
-                var getLayout = sortingGrid.Children.Where(c => c.ClassId.ToString() == getImage.ClassId.ToString()).SingleOrDefault();
-                StackLayout stack = getLayout as StackLayout;
-
-                var getLabel = stack.Children[1];
-                Label testLabel = getLabel as Label;
-                string dpText = testLabel.Text;
-                getSortOption = dpText;
+                StackLayout stack = sortingGrid.Children.Where(c => c.ClassId == getImage.ClassId).SingleOrDefault() as StackLayout;
+                getSortOption = (stack.Children[1] as Label).Text;
                 // The pop-up closes here when a sort radio is marked, and the type group is then
                 // read on its own.
                 Application.Current.MainPage.Navigation.PopPopupAsync();
@@ -120,11 +115,8 @@ namespace SydeVex
             Image getImage1 = _filterImages.Where(l => l.BindingContext.ToString() == "1").SingleOrDefault();
             if (getImage1 != null)
             {
-                var getLayout = sortingGrid1.Children.Where(c => c.ClassId.ToString() == getImage1.ClassId.ToString()).SingleOrDefault();
-                StackLayout stack = getLayout as StackLayout;
-                var getLabel = stack.Children[1];
-                Label getLabel1 = getLabel as Label;
-                getFilterOption = getLabel1.Text;
+                StackLayout stack = sortingGrid1.Children.Where(c => c.ClassId == getImage1.ClassId).SingleOrDefault() as StackLayout;
+                getFilterOption = (stack.Children[1] as Label).Text;
                 // Closes the pop-up unless the sort choice already did.
                 if (getImage == null)
                     Application.Current.MainPage.Navigation.PopPopupAsync();

@@ -120,28 +120,22 @@ namespace SydeVex.Views
         {
             // The tap handlers keep at most one "1" per group. The marked image's ClassId picks
             // the matching row in sortingGrid, so ClassId "2" gives the label "Amount".
-            Image getImage = _sortImages.Where(l => l.BindingContext.ToString() == "1").ToList().SingleOrDefault();
+            Image getImage = _sortImages.Where(l => l.BindingContext.ToString() == "1").SingleOrDefault();
 
             if(getImage != null)
             {
-                View view = sortingGrid.Children.Where(c => c.ClassId.ToString() == getImage.ClassId.ToString()).ToList().SingleOrDefault();
-                StackLayout stack = view as StackLayout;
-
-                View label = stack.Children[1];
-                Label selectedLabel = label as Label; 
+                StackLayout stack = sortingGrid.Children.Where(c => c.ClassId == getImage.ClassId).SingleOrDefault() as StackLayout;
+                Label selectedLabel = stack.Children[1] as Label;
 
                 getSortOption = selectedLabel.Text;
             }
 
-            Image getImage1 = _filterImages.Where(l => l.BindingContext.ToString() == "1").ToList().SingleOrDefault();
+            Image getImage1 = _filterImages.Where(l => l.BindingContext.ToString() == "1").SingleOrDefault();
 
             if (getImage1 != null)
             {
-                View view = sortingGrid1.Children.Where(c => c.ClassId.ToString() == getImage1.ClassId.ToString()).ToList().SingleOrDefault();
-                StackLayout stack = view as StackLayout;
-
-                View label = stack.Children[1];
-                Label selectedLabel = label as Label;
+                StackLayout stack = sortingGrid1.Children.Where(c => c.ClassId == getImage1.ClassId).SingleOrDefault() as StackLayout;
+                Label selectedLabel = stack.Children[1] as Label;
 
                 getFilterOption = selectedLabel.Text;
             }
@@ -160,7 +154,7 @@ namespace SydeVex.Views
         /// </summary>
         private void Image_Radio_Tapped(object sender, EventArgs e)
         {
-            Image getImage = _sortImages.Where(l => l.BindingContext.ToString() == "1").ToList().SingleOrDefault();
+            Image getImage = _sortImages.Where(l => l.BindingContext.ToString() == "1").SingleOrDefault();
 
             if(getImage != null)
             {
@@ -184,7 +178,7 @@ namespace SydeVex.Views
         private void Image_Radio_Tapped1(object sender, EventArgs e)
         {
 
-            Image getImage = _filterImages.Where(l => l.BindingContext.ToString() == "1").ToList().SingleOrDefault();
+            Image getImage = _filterImages.Where(l => l.BindingContext.ToString() == "1").SingleOrDefault();
 
             if (getImage != null)
             {
