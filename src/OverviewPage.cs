@@ -244,8 +244,7 @@ namespace SydeVex
         {
             try
             {
-                List<CompletedTransactionsDetails> getResult = await httpClientBase.GetCompletedTransactions(searchType, startDate, endDate);
-                return getResult;
+                return await httpClientBase.GetCompletedTransactions(searchType, startDate, endDate);
             }
             catch (Exception)
             {
@@ -287,8 +286,6 @@ namespace SydeVex
                             }
                             else
                             {
-                                string balanceText = string.Format("{0:n}", clientTransaction.amount);
-
                                 if (ShowAuthorization(policyData, clientTransaction) && clientTransaction.authorized.ToUpper() == "N")
                                 {
                                     recentlyCompletedCount += 1;

@@ -32,9 +32,7 @@ namespace SydeVex.Models
             {
                 try
                 {
-                    var _transactionDate = transactionDate.Substring(0, 9);
-                    var _date = DateTime.ParseExact(_transactionDate, "dd-MMM-yy", CultureInfo.InvariantCulture);
-                    return _date;
+                    return DateTime.ParseExact(transactionDate.Substring(0, 9), "dd-MMM-yy", CultureInfo.InvariantCulture);
                 }
                 catch
                 {

@@ -50,16 +50,14 @@ namespace SydeVex.Repository
 
         public static bool CheckValidEmail(string Email)
         {
-            bool belem = Regex.IsMatch(Email, @"^([A-Za-z0-9_]+([-+.'][A-Za-z0-9_]+)*)@([A-Za-z0-9_]([-.][A-Za-z0-9_])*)+[.][A-Za-z0-9]{2,16}$"); //check Email
-            return belem;
+            return Regex.IsMatch(Email, @"^([A-Za-z0-9_]+([-+.'][A-Za-z0-9_]+)*)@([A-Za-z0-9_]([-.][A-Za-z0-9_])*)+[.][A-Za-z0-9]{2,16}$"); //check Email
         }
 
         public static bool CheckValidPassword(string password)
         {
             // Needs eight or more characters, one uppercase letter and one of # ? ! @ $ % ^ & * -,
             // with no digit or lowercase needed: "Abcdefg!" passes, "abcdefg!" fails.
-            bool res = Regex.IsMatch(password, @"^(?=.*[A-Z])(?=.*?[#?!@$%^&*-]).{8,}"); //Check Txt Pwd
-            return res;
+            return Regex.IsMatch(password, @"^(?=.*[A-Z])(?=.*?[#?!@$%^&*-]).{8,}"); //Check Txt Pwd
         }
 
         public static async void alertbox(string msz)

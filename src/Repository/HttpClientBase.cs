@@ -63,14 +63,12 @@ namespace SydeVex.Repository
         /// </summary>
         private HttpContent GetHttpContentForm(string content)
         {
-            HttpContent body = new StringContent(content, Encoding.UTF8, "application/x-www-form-urlencoded");
-            return body;
+            return new StringContent(content, Encoding.UTF8, "application/x-www-form-urlencoded");
         }
 
         private HttpContent GetHttpContentJson(string json)
         {
-            HttpContent body = new StringContent(json, Encoding.UTF8, "application/json");
-            return body;
+            return new StringContent(json, Encoding.UTF8, "application/json");
         }
         public HttpClientBase() : base()
         {
@@ -354,7 +352,6 @@ namespace SydeVex.Repository
 
             if (result.IsSuccessStatusCode)
             {
-                var place = result.Content.ReadAsStringAsync().Result;
                 objData = JsonConvert.DeserializeObject<AddressDetails>(await result.Content.ReadAsStringAsync());
 
             }
@@ -382,7 +379,6 @@ namespace SydeVex.Repository
 
             if (result.IsSuccessStatusCode)
             {
-                var place = result.Content.ReadAsStringAsync().Result;
                 objData = JsonConvert.DeserializeObject<List<SecurityQuestionAnswers>>(await result.Content.ReadAsStringAsync());
             }
             returnResponse.Add(result, objData);
@@ -408,7 +404,6 @@ namespace SydeVex.Repository
 
             if (result.IsSuccessStatusCode)
             {
-                var place = result.Content.ReadAsStringAsync().Result;
                 objData = JsonConvert.DeserializeObject<ClientDetails>(await result.Content.ReadAsStringAsync());
             }
 

@@ -547,8 +547,7 @@ namespace SydeVex.Views
                 return;
             }
 
-            var resultData = await httpClientBase.GetSecurityAnswers(ApiUrl.BaseUrl + "useraccess/securityquestions_answers");
-            var result = resultData;
+            var result = await httpClientBase.GetSecurityAnswers(ApiUrl.BaseUrl + "useraccess/securityquestions_answers");
             if (result.Count > 0)
             {
                 var number = GenerateRandomNumber();
