@@ -96,7 +96,7 @@ namespace SydeVex
 
         private void downloadImage_Tapped(object sender, EventArgs e)
         {
-            SchedulesGroup appBindingContext = ((SchedulesGroup)this.BindingContext);
+            SchedulesGroup appBindingContext = (SchedulesGroup)this.BindingContext;
             if (appBindingContext != null)
             {
                 // Only a null List shows the no-data alert; an empty but non-null List still goes

@@ -209,7 +209,7 @@ namespace SydeVex.Models
                 var amount = (item.AsciiType == (int)TransactionType.Fee || item.AsciiType == (int)TransactionType.Payment) ? "-" + item._Amount.ToString() : item._Amount.ToString();
                 subTotal += Convert.ToDouble(amount);
             }
-            SubTotalText = string.Format($"Subtotal: ${subTotal}");
+            SubTotalText = $"Subtotal: ${subTotal}";
             LoaderPopup.CloseAllPopup();
         }
 
@@ -245,7 +245,7 @@ namespace SydeVex.Models
                 CheckBoxImage = "check_box_filled.png";
                 if (_list != null)
                 {
-                    for (int i = 0; i < _list.Count(); i++)
+                    for (int i = 0; i < _list.Count; i++)
                     {
                         _list[i].BalanceVisible = true;
                     }
@@ -257,7 +257,7 @@ namespace SydeVex.Models
                 CheckBoxImage = "check_box_empty.png";
                 if (_list != null)
                 {
-                    for (int i = 0; i < _list.Count(); i++)
+                    for (int i = 0; i < _list.Count; i++)
                     {
                         _list[i].BalanceVisible = false;
                     }

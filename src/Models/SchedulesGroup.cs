@@ -626,7 +626,7 @@ namespace SydeVex.Models
                     CompletedTransactionsDetails _objData = new CompletedTransactionsDetails();
                     for (int i = 0; i < selectedItem.Count; i++)
                     {
-                        ScheduledClientTransactionModel selectedData = (ScheduledClientTransactionModel)selectedItem[i].TransactionModel;
+                        ScheduledClientTransactionModel selectedData = selectedItem[i].TransactionModel;
                         _objData.accountId = loginDetails.account_id;
                         _objData.typeDescription = selectedData.TypeDescription;
                         _objData.id = selectedData.Id;

@@ -159,7 +159,7 @@ namespace SydeVex.Views
                    "&lastEightAccountId=" + lastEightAccountId +
                    "&userName=" + Uri.EscapeDataString(getLoginDetails.user_name) +
                    "&oldPassword=" + Uri.EscapeDataString(txtCurrentPswrd.Text) +
-                   "&newPassword=" + Uri.EscapeDataString(txtNewPswrd.Text); ;
+                   "&newPassword=" + Uri.EscapeDataString(txtNewPswrd.Text);
                 if (!CommonLib.checkconnection())
                 {
                     await Application.Current.MainPage.DisplayAlert("", CommonLib.noInternet, "OK");
