@@ -395,22 +395,19 @@ namespace SydeVex
 					var _objList = new List<PostSecurityQuestionAnswers>();
 
 					var _objData1 = new PostSecurityQuestionAnswers();
-					var getAnsText = txtAns1.Text;
-					_objData1.answer = getAnsText.Trim();
+					_objData1.answer = txtAns1.Text.Trim();
 					_objData1.question = chooseQstn1Lbl.Text;
 					var id = _dictionarySecurityQuestions.Where(a => a.Key == chooseQstn1Lbl.Text).SingleOrDefault();
 					_objData1.questionId = id.Value;
 
 					var _objData2 = new PostSecurityQuestionAnswers();
-					var getAnsText1 = txtAns2.Text;
-					_objData2.answer = getAnsText1.Trim();
+					_objData2.answer = txtAns2.Text.Trim();
 					_objData2.question = chooseQstn2Lbl.Text;
 					var id1 = _dictionarySecurityQuestions.Where(a => a.Key == chooseQstn2Lbl.Text).SingleOrDefault();
 					_objData2.questionId = id1.Value;
 
 					var _objData3 = new PostSecurityQuestionAnswers();
-					var getAnsText2 = txtAns3.Text;
-					_objData3.answer = getAnsText2.Trim();
+					_objData3.answer = txtAns3.Text.Trim();
 					_objData3.question = chooseQstn3Lbl.Text;
 					var id2 = _dictionarySecurityQuestions.Where(a => a.Key == chooseQstn3Lbl.Text).SingleOrDefault();
 					_objData3.questionId = id2.Value;

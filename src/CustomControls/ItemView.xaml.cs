@@ -11,24 +11,12 @@ namespace SydeVex.CustomControls
     public partial class ItemView : ContentView
     {
         private QuestionData questionData;
-        private int i;
 
         public ItemView(QuestionData _objData)
         {
-            i = 0;
             questionData = _objData;
 
             InitializeComponent();
-
-            string text = _objData.Text;
-
-            foreach (char item in text)
-            {
-                i = i + 1;
-            }
-
-
-            questionData.Text = _objData.Text;
 
             BindingContext = questionData;
 

@@ -120,13 +120,12 @@ namespace SydeVex.Services
         }
 
         /// <summary>
-        /// Prints only the fixed "RETURN SERVICE REQUESTED" line at x 20; the formatted date it
-        /// computes is not drawn here.
+        /// Prints only the fixed "RETURN SERVICE REQUESTED" line at x 20; the date is drawn by
+        /// CreateCompletedDateSection.
         /// </summary>
         private void CreateCompletedReturnServiceSection(XGraphics graphics, string fontName, int coordY)
         {
             var font = new XFont(fontName, 10, XFontStyle.Regular);
-            var monthDayYear = DateTime.Now.ToString("MMMM dd, yyyy");
             graphics.DrawString("RETURN SERVICE REQUESTED", font, new XSolidBrush(XColor.FromArgb(0, 0, 0)),
                 new XPoint(20, coordY));
         }
@@ -595,7 +594,7 @@ namespace SydeVex.Services
             PdfPage lastPage = document.PageCount > 0 ? document.Pages[document.PageCount - 1] : page;
             XGraphics lastGraphic = graphicsList.Last();
 
-            for (int i = 0; i < filteredTransactionModels.Count(); i++)
+            for (int i = 0; i < filteredTransactionModels.Count; i++)
             {
                 // Starts a new page before a row if the cursor plus 25 points would exceed the
                 // page height. On an 842-point page, rows at 290 + 23k fit while y is at most 817,
@@ -729,7 +728,7 @@ namespace SydeVex.Services
             PdfPage lastPage = document.PageCount > 0 ? document.Pages[document.PageCount - 1] : page;
             XGraphics lastGraphic = graphicsList.Last();
 
-            for (int i = 0; i < orderedTransactionModels.Count(); i++)
+            for (int i = 0; i < orderedTransactionModels.Count; i++)
             {
                 var validationSectionCoordinates = coordY + 25; // Next section coordinates check
 
