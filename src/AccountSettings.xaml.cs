@@ -151,8 +151,8 @@ namespace SydeVex
             // Substring gives "NY)", and removing the final character leaves "NY" for
             // chooseStateLbl.
             string str = pickerState.Items[pickerState.SelectedIndex];
-            string Getstate = str.Substring(str.Length - 3);
-            chooseStateLbl.Text = Getstate.Remove(Getstate.Length - 1);
+            string stateCode = str.Substring(str.Length - 3);
+            chooseStateLbl.Text = stateCode.Remove(stateCode.Length - 1);
             // The same change test appears in every address field handler. Keep them in step if a
             // field is added.
             if (addressLoaded == true)

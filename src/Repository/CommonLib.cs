@@ -60,10 +60,10 @@ namespace SydeVex.Repository
             return Regex.IsMatch(password, @"^(?=.*[A-Z])(?=.*?[#?!@$%^&*-]).{8,}"); //Check Txt Pwd
         }
 
-        public static async void alertbox(string msz)
+        public static async void alertbox(string message)
         {
             // A period is appended to every message, so callers pass text without a final stop.
-            await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("", msz + ".", "OK");
+            await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("", message + ".", "OK");
         }
 
         public static async void UnAuthorize()

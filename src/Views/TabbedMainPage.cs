@@ -72,9 +72,9 @@ namespace SydeVex.Views
             // alert appears after the tab has already changed from the scheduled tab and does not
             // send the user back to it.
             var title = tabbedPage.CurrentPage.Title.Replace(" ", "");
-            var left = lastTitle;
+            var previousTitle = lastTitle;
             lastTitle = title;
-            if (title != PageTitleType.Scheduled.ToString() && left == PageTitleType.Scheduled.ToString())
+            if (title != PageTitleType.Scheduled.ToString() && previousTitle == PageTitleType.Scheduled.ToString())
             {
                 if (SchedulesGroup.IsNotSubmitted)
                 {
